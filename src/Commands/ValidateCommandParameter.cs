@@ -1,0 +1,15 @@
+using ControlLibrary.Results;
+
+namespace Rotor.Commands
+{
+    public enum ValidateCommandParameter
+    {
+        /// <summary>
+        /// None is the default value and requests no validation action.
+        /// </summary>
+        None,
+        Authorize,
+        AuthorizeAll,
+        Reject
+    }
+}

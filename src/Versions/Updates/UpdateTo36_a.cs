@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using DataAccess;
+using DataAccess.Entities;
+
+namespace Rotor.Versions.Updates
+{
+    public class UpdateTo36_a : Update2VersionBase.Update
+    {
+
+        /// <summary>
+        /// This update step brings the RunResult table in line with its mapped type, after the
+        /// reagent index is dropped.
+        /// </summary>
+        public override IEnumerable<Type> GetDBTypes4Update()
+        {
+            
+            return new Type[]
+            {   
+               typeof(RunResult)
+            };
+
+        }
+    }
+}

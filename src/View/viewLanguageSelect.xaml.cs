@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Rotor.View
+{
+    /// <summary>
+    /// Логика взаимодействия для viewLanguageSelect.xaml
+    /// </summary>
+    public partial class viewLanguageSelect : UserControl
+    {
+        public viewLanguageSelect()
+        {
+            // Only loads the markup; the panel is an empty Grid.
+            InitializeComponent();
+        }
+    }
+}
