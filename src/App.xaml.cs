@@ -15,7 +15,6 @@ namespace Rotor
     using BloodDataExchange;
     using BloodDataExchange.Internal;
     using CommonLib;
-    using CommonLib.AdditionalConfiguration;
     using CommonLib.ExceptionViewer;
     using ControlLibrary.Popups;
     using ControlLibrary.Popups.MessageBox;
@@ -45,7 +44,6 @@ namespace Rotor
     using Update2VersionBase;
     using Utilities.Helpers;
     using Utilities.Languages;
-    using Utilities.Utils;
     using Utilities.Xaml;
     using VersionMigrator;
     using Wintellect.PowerCollections;

@@ -1,4 +1,3 @@
-using ControlLibrary.Results;
 
 namespace Rotor.Commands
 {

@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using DataAccess.Entities;
 using DataAccess.Enums;
-using DataAccess.Stuff.Modbus;
 using DeviceHighDriverLib;
 using Wintellect.PowerCollections;
 

@@ -183,7 +183,7 @@ namespace Rotor.Interoperability
         {
             bool isExisting;
 
-            var vmDoneTasks = App.MainViewModel.CreateWorkspace<vmDoneDeviceTasksList>(out isExisting);
+            App.MainViewModel.CreateWorkspace<vmDoneDeviceTasksList>(out isExisting);
             if (isExisting)
             {
                 this.SendTaskCompleted(e.Data);

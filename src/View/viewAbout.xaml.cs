@@ -22,7 +22,7 @@ namespace Rotor.View
             try
             {
                 // The shell opens the address in the system's default browser.
-                Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+                System.Diagnostics.Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
                 // Marked handled only after a successful launch, so the Hyperlink does not
                 // navigate on its own.
                 e.Handled = true;

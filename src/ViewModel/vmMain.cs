@@ -18,11 +18,7 @@ using Rotor.Helpers;
 using Rotor.Process.Analysis.ViewModel;
 using Rotor.Process.Registration.ViewModel;
 using Rotor.Process.Processing.ViewModel;
-using Rotor.Exchange.ViewModel;
-using Rotor.Functions;
-using Rotor.Import.ViewModel;
 using Rotor.Interoperability;
-using Rotor.Export.ViewModel;
 
 namespace Rotor.ViewModel
 {

@@ -8,7 +8,6 @@ using DataAccess.Entities;
 using SubSonic.Schema;
 using System.Diagnostics;
 using ControlLibrary.Popups.MessageBox;
-using Rotor.Process.Admin.Resources;
 using DeviceHighDriverLib.Helpers;
 using DeviceHighDriverLib;
 using System.Linq.Expressions;

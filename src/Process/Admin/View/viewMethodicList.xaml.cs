@@ -7,7 +7,6 @@ using Microsoft.Win32;
 using DataAccess.Entities;
 using Rotor.Process.Admin.ViewModel;
 
-using RdlDesigner;
 using Rotor.Process.Admin.Localization;
 
 namespace Rotor.Process.Admin.View

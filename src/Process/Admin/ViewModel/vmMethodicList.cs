@@ -19,7 +19,6 @@ using Rotor.Reports;
 using Rotor.Helpers;
 using Rotor.Process.Admin.Localization;
 
-using Utilities.MVVM.Command;
 
 using SubSonic.DataProviders;
 using SubSonic.Query;

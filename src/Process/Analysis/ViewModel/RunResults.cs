@@ -13,11 +13,7 @@ using DeviceHighDriverLib.CommonControls;
 using DeviceHighDriverLib.CommonControls.GraphResults;
 using Rotor.ASTM;
 using Rotor.Commands;
-using Rotor.ViewModel.Ribbon.Menu.File;
-using Utilities.Extension;
 using Utilities.MVVM;
-using Rotor.ViewModel.Ribbon.Menu;
-using AuthorizeCommand = Rotor.Commands.AuthorizeCommand;
 
 
 namespace Rotor.Process.Analysis.ViewModel
@@ -84,7 +80,7 @@ namespace Rotor.Process.Analysis.ViewModel
 
         public void OnResultListPropertyChanged()
         {
-            OnPropertyChanged(o => o.ResultList);
+            OnPropertyChanged<RunResults>(o => o.ResultList);
         }
 
         /// <summary>
@@ -108,7 +104,7 @@ namespace Rotor.Process.Analysis.ViewModel
                 }
             }
 
-            OnPropertyChanged(o => o.ResultList);
+            OnPropertyChanged<RunResults>(o => o.ResultList);
         }
 
         public void Validate(ValidateCommandParameter parameter)
@@ -215,7 +211,7 @@ namespace Rotor.Process.Analysis.ViewModel
             if (data != null)
             {
                 repeatsResults(data, results);
-                OnPropertyChanged(o => ResultList);
+                OnPropertyChanged<RunResults>(o => ResultList);
             }
         }
 
@@ -277,7 +273,7 @@ namespace Rotor.Process.Analysis.ViewModel
             }
 
             ApplyResultsChanges(ResultList);
-            OnPropertyChanged(o => ResultList);
+            OnPropertyChanged<RunResults>(o => ResultList);
         }
 
         /// <summary>

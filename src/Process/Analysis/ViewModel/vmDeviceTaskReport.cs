@@ -1,7 +1,6 @@
 using Rotor.Reports;
 using Rotor.Reports.DataSources;
 using DataAccess.Entities;
-using Rotor.Reports.DataSources.dsDeviceTaskTableAdapters;
 
 namespace Rotor.Process.Analysis.ViewModel
 {

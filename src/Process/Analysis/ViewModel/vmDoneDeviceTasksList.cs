@@ -13,8 +13,6 @@ using ControlLibrary.DataGridExtensions.DataGridFilters.Filters;
 using ControlLibrary.Popups;
 using CommonLib;
 using DeviceHighDriverLib.Helpers;
-using Rotor.Process.Analysis.Calc;
-using Rotor.Process.Analysis.Calc.Interfaces;
 
 using DataAccess.Entities;
 using DataAccess.Entities.Queries;
@@ -22,14 +20,12 @@ using DataAccess.Providers;
 using Rotor.Process.Analysis.Localization;
 using Rotor.Process.Analysis.View;
 using Rotor.Interoperability;
-using CommonLib.Userssettings;
 
 using DeviceHighDriverLib.CommonControls;
 
 using System.Linq.Expressions;
 using Rotor.Reports;
 using Rotor.Reports.DataSources;
-using ControlLibrary.Popups.Windows;
 using DeviceHighDriverLib;
 using SubSonic.Extensions;
 
@@ -81,7 +77,7 @@ namespace Rotor.Process.Analysis.ViewModel
 
 
             filterData = new List<BasicFilterValue>();           
-            var launchDateFilter = new DateTimeFilter.DateTimeFilterValue()
+            var launchDateFilter = new ControlLibrary.DataGridExtensions.DataGridFilters.Filters.DateTimeFilter.DateTimeFilterValue()
             {
                 PropertyName = "LaunchDate",
                 MinValue = LaunchDateFrom,
@@ -419,7 +415,7 @@ namespace Rotor.Process.Analysis.ViewModel
         /// </summary>
         public void UpdateFilter(IEnumerable<BasicFilterValue> basicFilterValues)
         {
-            var filterdDate = (DateTimeFilter.DateTimeFilterValue)basicFilterValues.FirstOrDefault(o => o.PropertyName == "LaunchDate");
+            var filterdDate = (ControlLibrary.DataGridExtensions.DataGridFilters.Filters.DateTimeFilter.DateTimeFilterValue)basicFilterValues.FirstOrDefault(o => o.PropertyName == "LaunchDate");
             if (filterdDate != null)
             {
                 if(filterdDate.MinValue != null){

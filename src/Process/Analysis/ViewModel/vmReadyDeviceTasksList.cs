@@ -124,7 +124,7 @@ namespace Rotor.Process.Analysis.ViewModel
             }
             else
             {
-                IRotorDeviceModel lastDeviceModel = App.GetDeviceModel(Settings.Default.SelectedDeviceModel);
+                IRotorDeviceModel lastDeviceModel = App.GetDeviceModel(Settings.Default.SelectedDeviceModel, false);
                 Device lastDevice = string.IsNullOrEmpty(Settings.Default.SelectedDevice) ? null
                                                  : DataAccess.Entities.Device.SingleOrDefault(o => o.Name == Settings.Default.SelectedDevice);
 

@@ -19,8 +19,6 @@ using Rotor.Properties;
 using SubSonic.Query;
 using Utilities.DataVirtualization;
 using Utilities.MVVM;
-using Rotor.Report.Shared;
-using Rotor.Report.BindingSourceObjects;
 using Microsoft.Reporting.WinForms;
 
 namespace Rotor.Process.Processing.ViewModel
@@ -164,9 +162,9 @@ namespace Rotor.Process.Processing.ViewModel
 						}
 					}
 
-					OnPropertyChanged(o => o.SelectedSample);
-					OnPropertyChanged(o => o.Orders);
-					OnPropertyChanged(o => o.Results);
+					OnPropertyChanged<vmResultsList>(o => o.SelectedSample);
+					OnPropertyChanged<vmResultsList>(o => o.Orders);
+					OnPropertyChanged<vmResultsList>(o => o.Results);
 				}
 			}
 		}
@@ -205,7 +203,7 @@ namespace Rotor.Process.Processing.ViewModel
 
 					SelectedSample = null;
 
-					OnPropertyChanged(o => o.SelectedTask);
+					OnPropertyChanged<vmResultsList>(o => o.SelectedTask);
 				}
 				// Runs whether or not the value changed, so the sample list always matches the
 				// filters just written.
@@ -231,7 +229,7 @@ namespace Rotor.Process.Processing.ViewModel
 
 					SelectedSample = null;
 
-					OnPropertyChanged(o => o.SelectedPatient);
+					OnPropertyChanged<vmResultsList>(o => o.SelectedPatient);
 				}
 				Samples.Refresh();
 			}
@@ -247,8 +245,8 @@ namespace Rotor.Process.Processing.ViewModel
 				if (selectedOrder != value) {
 					selectedOrder = value;
 
-					OnPropertyChanged(o => o.SelectedOrder);
-					OnPropertyChanged(o => o.Results);
+					OnPropertyChanged<vmResultsList>(o => o.SelectedOrder);
+					OnPropertyChanged<vmResultsList>(o => o.Results);
 				}
 			}
 		}
@@ -275,7 +273,7 @@ namespace Rotor.Process.Processing.ViewModel
 
 						DeviceTasks.Refresh();
 					}
-					OnPropertyChanged(o => IsGroupedByTasks);
+					OnPropertyChanged<vmResultsList>(o => IsGroupedByTasks);
 				}
 			}
 		}
@@ -295,7 +293,7 @@ namespace Rotor.Process.Processing.ViewModel
 						((SampleTaskProvider)Samples.ItemsProvider).IdPatient = null;
 						Samples.Refresh();
 					}
-					OnPropertyChanged(o => IsGroupedBySamples);
+					OnPropertyChanged<vmResultsList>(o => IsGroupedBySamples);
 				}
 			}
 		}
@@ -316,7 +314,7 @@ namespace Rotor.Process.Processing.ViewModel
 						Patients.Refresh();
 					}
 
-					OnPropertyChanged(o => IsGroupedByPatients);
+					OnPropertyChanged<vmResultsList>(o => IsGroupedByPatients);
 				}
 			}
 		}

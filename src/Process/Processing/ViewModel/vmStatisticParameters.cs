@@ -76,7 +76,7 @@ namespace Rotor.Process.Processing.ViewModel {
     /// <summary>
     /// Прибор
     /// </summary>
-    public class DeviceNames : IdParam, IParent {
+    public class DeviceNames : IdParam, IParent, IName {
         // Id -->  statisticsbyposition.DeviceID
         // IdParent -->  statisticsbyposition.ModelID
         // name --> statisticsbyposition.DeviceName 
@@ -90,7 +90,7 @@ namespace Rotor.Process.Processing.ViewModel {
     /// <summary>
     /// Методика
     /// </summary>
-    public class MethodicNames : IdParam, IParent {
+    public class MethodicNames : IdParam, IParent, IName {
         // Id -->  dbo.statisticsbyposition.MethodicID
         // IdParent -->  dbo.statisticsbyposition.DeviceID
         // name --> dbo.statisticsbyposition.MethodicshortName 
@@ -106,7 +106,7 @@ namespace Rotor.Process.Processing.ViewModel {
     /// <summary>
     /// Серия
     /// </summary>
-    public class Serie : IdParam, IParent {
+    public class Serie : IdParam, IParent, IName {
         // Id -->  dbo.statisticsbyposition.SerieID
         // IdParent -->  dbo.statisticsbyposition.MethodicID
         // name -->  dbo.statisticsbyposition.Serie 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Documents;
-using CommonLib.SafeTools;
 using ControlLibrary.Popups;
 using DataAccess.Entities;
 using Microsoft.Reporting.WinForms;

@@ -8,7 +8,6 @@ using ControlLibrary.DataGridExtensions.DataGridFilters.Filters;
 using Rotor.Process.Registration.ViewModel;
 using Microsoft.Windows.Controls;
 using System.Windows.Threading;
-using ControlLibrary.CommonInterfaces;
 
 namespace Rotor.Process.Registration.View
 {
@@ -60,7 +59,7 @@ namespace Rotor.Process.Registration.View
                 && !isFiltredValueSet)
             {
                 // DataContext must already be a vmMethodicOrder here, or the cast throws.
-                columnFilter.Value = new DateTimeFilter.DateTimeFilterValue
+                columnFilter.Value = new ControlLibrary.DataGridExtensions.DataGridFilters.Filters.DateTimeFilter.DateTimeFilterValue
                 {
                     MinValue = ((vmMethodicOrder) this.DataContext).FromDate,
                     MaxValue = ((vmMethodicOrder) this.DataContext).ToDate

@@ -25,7 +25,7 @@ namespace Rotor.Process.Registration.View
 
         private void Cancel_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            ((vmMethodicSelection)DataContext).Commit(commitState: true);
+            ((vmMethodicSelection)DataContext).Commit(true);
         }
 
         private void Ok_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -41,7 +41,7 @@ namespace Rotor.Process.Registration.View
         /// </summary>
         private void Ok_OnExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            ((vmMethodicSelection)DataContext).Commit(commitState: false);
+            ((vmMethodicSelection)DataContext).Commit(false);
         }
     }
 }

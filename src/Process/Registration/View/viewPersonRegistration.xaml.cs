@@ -9,7 +9,6 @@ using ControlLibrary.DataGridExtensions.DataGridFilters;
 using ControlLibrary.DataGridExtensions.DataGridFilters.Filters;
 using ControlLibrary.DataGridExtensions.DataGridFilters.Filters.DateTimeFilter;
 using System.ComponentModel;
-using ControlLibrary.Utilities;
 
 namespace Rotor.Process.Registration.View
 {

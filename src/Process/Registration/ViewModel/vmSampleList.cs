@@ -4,30 +4,22 @@ using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows;
-using Rotor.Model;
 using System.Collections.Generic;
 using DataAccess;
 using DataAccess.Entities;
 using DataAccess.Providers;
 using Utilities.DataVirtualization;
-using DataAccess.Udt;
 using System.IO;
 using Rotor.Properties;
 using Rotor.ViewModel;
 using Rotor.Process.Analysis.ViewModel;
 using Rotor.Helpers;
-using Rotor.ResultsProcessing.Drivers;
-using Rotor.Process.Processing.Model;
 using Rotor.Interoperability;
 using Rotor.Process.Registration.Localization;
 using Rotor.Process.Registration.View;
 using ControlLibrary.Popups;
-using ControlLibrary.Session;
 using Utilities.MVVM;
 using Entities.Session;
-using ControlLibrary.Helpers;
-using Rotor.ResourcesClient;
-using Rotor.Functions;
 
 
 namespace Rotor.Process.Registration.ViewModel

@@ -1,0 +1,59 @@
+namespace Rotor.Process.Registration.Localization {
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    public class PersonRegistrationRes {
+
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal PersonRegistrationRes() {
+        }
+
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Rotor.Process.Registration.Localization.PersonRegistrationRes", typeof(PersonRegistrationRes).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+
+        public static string ChangePersonDataText {
+            get {
+                return ResourceManager.GetString("ChangePersonDataText", resourceCulture);
+            }
+        }
+
+        public static string RegisterNewPersonText {
+            get {
+                return ResourceManager.GetString("RegisterNewPersonText", resourceCulture);
+            }
+        }
+
+        public static string SampleAlreadyExistsWarning {
+            get {
+                return ResourceManager.GetString("SampleAlreadyExistsWarning", resourceCulture);
+            }
+        }
+
+        public static string SavePatientBeforeExport {
+            get {
+                return ResourceManager.GetString("SavePatientBeforeExport", resourceCulture);
+            }
+        }
+    }
+}
