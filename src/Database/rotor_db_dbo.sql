@@ -1,4 +1,4 @@
--- Base schema of the Rotor database: the tables as they stand before the first schema update.
+-- Base schema of the Rotor database: the tables as they stand before the first schema update (singular names).
 -- Load it into an empty server (case-insensitive table names), then start the program: its
 -- migrator (SubsonicMigrator<DBVersion> over the registered updates) brings it to the newest version.
 

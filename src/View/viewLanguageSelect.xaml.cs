@@ -10,7 +10,7 @@ namespace Rotor.View
     {
         public viewLanguageSelect()
         {
-            // Only loads the markup; the panel is an empty Grid.
+            // Only loads the markup; the list and the Apply button are bound to vmLanguageSelect.
             InitializeComponent();
         }
     }

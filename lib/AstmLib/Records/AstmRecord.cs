@@ -79,7 +79,13 @@ namespace AstmLib.Records
         {
             var d = AstmDelimiters.Default;
             var sb = new StringBuilder();
-            for (int i = 0; i < fields.Count; i++)
+            // Empty fields at the end of a record are not sent.
+            int count = fields.Count;
+            while (count > 2 && string.IsNullOrEmpty(fields[count - 1]))
+            {
+                count--;
+            }
+            for (int i = 0; i < count; i++)
             {
                 if (i > 0)
                 {

@@ -46,7 +46,7 @@ namespace Rotor.Process.Admin.ViewModel
         private const string DefaultBlankName = "DefaultResultsBlank.rdlc";
 
         private int printTemplateStyle = 0;
-        private bool isWaiting;
+        private volatile bool isWaiting;
 
         static vmMethodicList()
         {

@@ -9,7 +9,6 @@ using ControlLibrary.Popups.MessageBox;
 using DataAccess.Entities;
 using DataAccess.Providers;
 using Utilities.MVVM;
-using AmpliCommonControls.SystemViews;
 using Rotor.Process.Analysis.View;
 using Rotor.ViewModel;
 using Rotor.Process.Analysis.Localization;

@@ -16,7 +16,7 @@ namespace Rotor.Process.Registration.ViewModel
     /// <summary>
     /// Хэлпер для логики работы со списком образцов с возможностью отмены
     /// </summary>
-    public abstract class vmSampleListWithCancel<TContentView, T> : vmSampleListBase<TContentView, T>
+    public abstract partial class vmSampleListWithCancel<TContentView, T> : vmSampleListBase<TContentView, T>
         where TContentView : FrameworkElement, new()
         where T : Sample_Patient, ISampleWithOrders, new()
     {

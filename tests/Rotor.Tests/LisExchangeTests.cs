@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using AstmLib.Defines;
+using AstmLib.Hardware.TcpIp;
+using AstmLib.Records;
+using Rotor.ASTM;
+using RotorExternalDataExchange.ASTM;
+using Xunit;
+
+namespace Rotor.Tests
+{
+    // A LIS on loopback speaking E1381 by hand: frames, checksums and replies are its own.
+    internal sealed class LisPeer : IDisposable
+    {
+        public const int ENQ = 5, ACK = 6, NAK = 0x15, EOT = 4, STX = 2, ETX = 3, ETB = 0x17;
+        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        private TcpClient client;
+        private NetworkStream stream;
+
+        public LisPeer()
+        {
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        }
+
+        public int Port { get; private set; }
+
+        public bool Accept(int timeoutMs)
+        {
+            var task = listener.AcceptTcpClientAsync();
+            if (!task.Wait(timeoutMs))
+            {
+                return false;
+            }
+            client = task.Result;
+            stream = client.GetStream();
+            stream.ReadTimeout = 20000;
+            return true;
+        }
+
+        private int Read()
+        {
+            return stream.ReadByte();
+        }
+
+        private void Write(params byte[] bytes)
+        {
+            stream.Write(bytes, 0, bytes.Length);
+        }
+
+        public static byte[] Frame(int number, string text, bool last, bool badChecksum)
+        {
+            var body = new List<byte> { (byte)('0' + number) };
+            body.AddRange(Encoding.ASCII.GetBytes(text));
+            body.Add((byte)(last ? ETX : ETB));
+            int sum = 0;
+            body.ForEach(b => sum += b);
+            var frame = new List<byte> { STX };
+            frame.AddRange(body);
+            frame.AddRange(Encoding.ASCII.GetBytes(((sum + (badChecksum ? 1 : 0)) % 256).ToString("X2")));
+            frame.AddRange(new byte[] { 13, 10 });
+            return frame.ToArray();
+        }
+
+        // Sends each record in frames of at most 240 characters; returns every reply byte the driver gave.
+        public List<int> Send(string message, bool corruptFirstFrame)
+        {
+            var replies = new List<int>();
+            Write(ENQ);
+            replies.Add(Read());
+            int number = 1;
+            foreach (var record in message.Split(new[] { '\r' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string text = record + "\r";
+                for (int pos = 0; pos < text.Length; pos += 240)
+                {
+                    string piece = text.Substring(pos, Math.Min(240, text.Length - pos));
+                    bool last = pos + piece.Length == text.Length;
+                    if (corruptFirstFrame)
+                    {
+                        corruptFirstFrame = false;
+                        Write(Frame(number, piece, last, true));
+                        replies.Add(Read());
+                    }
+                    Write(Frame(number, piece, last, false));
+                    replies.Add(Read());
+                    number = (number + 1) % 8;
+                }
+            }
+            Write(EOT);
+            return replies;
+        }
+
+        // Waits for the driver's ENQ, accepts every frame and returns the message text.
+        public string Receive()
+        {
+            int b;
+            while ((b = Read()) != ENQ)
+            {
+                Assert.NotEqual(-1, b);
+            }
+            Write(ACK);
+            var text = new StringBuilder();
+            while ((b = Read()) != EOT)
+            {
+                Assert.Equal(STX, b);
+                var frame = new List<byte> { (byte)b };
+                while (b != 10)
+                {
+                    b = Read();
+                    frame.Add((byte)b);
+                }
+                text.Append(Encoding.ASCII.GetString(frame.ToArray(), 2, frame.Count - 7));
+                Write(ACK);
+            }
+            return text.ToString();
+        }
+
+        public void Dispose()
+        {
+            if (client != null)
+            {
+                client.Close();
+            }
+            listener.Stop();
+        }
+    }
+
+    public class LisExchangeTests
+    {
+        [Fact]
+        public void FrameWithWrongChecksumIsNakedAndRetransmissionAccepted()
+        {
+            using (var peer = new LisPeer())
+            {
+                var hardware = new ASTMTcpIpHardwareDriver2("127.0.0.1", peer.Port, E_TcpIpMode.Client, new ASTMLogger(), Encoding.ASCII, false);
+                var driver = new RotorAstmDeviceDriver();
+                driver.Initialize("LIS", "ROTOR", "", hardware, E_AstmMode.Import, new ASTMLogger());
+                AstmPatientRecord received = null;
+                var got = new ManualResetEvent(false);
+                driver.OrderReceived += p =>
+                {
+                    received = p;
+                    got.Set();
+                };
+                driver.Start();
+                try
+                {
+                    Assert.True(peer.Accept(10000));
+                    // The patient record is longer than one frame: the peer sends it in two, the first closed by ETB.
+                    string name = "Ivanov" + new string('x', 250) + "^Ivan";
+                    var replies = peer.Send("H|\\^&|||LIS\rP|1|LIS7|||" + name + "\rO|1|S1||^^^M1\rL|1|N\r", true);
+                    Assert.Equal(new[] { LisPeer.ACK, LisPeer.NAK, LisPeer.ACK, LisPeer.ACK, LisPeer.ACK, LisPeer.ACK, LisPeer.ACK }, replies);
+                    Assert.True(got.WaitOne(10000));
+                    Assert.Equal("LIS7", received[AstmPatientRecordFields.PatientIdentifier]);
+                    Assert.Equal("Ivan", received.Name);
+                    Assert.Equal(256, received.Surname.Length);
+                    Assert.Equal("M1", Assert.Single(received.Orders).TestCode);
+                }
+                finally
+                {
+                    driver.Stop();
+                }
+            }
+        }
+    }
+}
