@@ -46,7 +46,7 @@ namespace VersionMigrator
             Migrate(db.Provider);
         }
 
-        public void Migrate(IDataProvider provider)
+        private void Migrate(IDataProvider provider)
         {
             string versionTable = TableFactory.FromType(typeof(TVersion), provider).Name;
             // The given SQL sets user variables (@SQLStatement in sp_DropIndex), so they must reach

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using DataAccess.Entities;
 using MySql.Data.MySqlClient;
 using SubSonic.Schema;
@@ -87,6 +89,23 @@ namespace Rotor.Tests
             Assert.DoesNotContain("FailingCommand", recorded);
             Assert.DoesNotContain("UpdateToTest", recorded);
             Assert.Single(Strings("SELECT TABLE_NAME FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'migrator_test'"));
+        }
+
+        // UpdateTo16_s: the statistics report gets back the data field it lacks.
+        [Fact]
+        public void StatisticsReportUpdate_AddsTheFieldTheReportLacks()
+        {
+            var settings = typeof(Versions.Updates.UpdateTo0).Assembly.GetType("Rotor.Properties.Settings", true);
+            string report = Path.Combine((string)settings.GetProperty("ReportsPath").GetValue(null), "StatisticsBlank.rdlc");
+            var doc = XDocument.Load(DatabaseFixture.RepositoryFile("src", "Reports", "ReportFiles", "StatisticsBlank.rdlc"));
+            var field = doc.Descendants().Last(e => e.Name.LocalName == "Field");
+            field.Remove();
+            doc.Save(report);
+
+            Reports.ReportsManager.UpdateStatisticsReport();
+
+            var fields = XDocument.Load(report).Descendants().Where(e => e.Name.LocalName == "Field").Select(e => (string)e.Attribute("Name"));
+            Assert.Contains((string)field.Attribute("Name"), fields);
         }
 
         private static SubsonicMigrator<DBVersion> Migrator(IEnumerable<Update> updates)

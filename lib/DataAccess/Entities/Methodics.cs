@@ -11,7 +11,7 @@ namespace DataAccess.Entities
         private MethodicCompatibility compatibility;
         private ResultCalculationFunction resultCalculationFunction;
 
-        [SubSonicStringLength(1024)]
+        [SubSonicStringLength(255)]
         public string Name { get; set; }
         [SubSonicStringLength(255)]
         public string ShortName { get; set; }
@@ -20,7 +20,7 @@ namespace DataAccess.Entities
         public int OldStatus { get; set; }
         [SubSonicStringLength(255), SubSonicNullString]
         public string Code { get; set; }
-        [SubSonicNullString]
+        [SubSonicStringLength(1024), SubSonicNullString]
         public string Description { get; set; }
         public long IdGroup { get; set; }
         public long IdCompatibility { get; set; }
@@ -116,15 +116,15 @@ namespace DataAccess.Entities
     [SubSonicTableNameOverride("MethodicCompatibilities")]
     public class MethodicCompatibility : EntityBase<MethodicCompatibility>
     {
-        [SubSonicStringLength(1024)]
+        [SubSonicStringLength(255)]
         public string Name { get; set; }
-        public long IdAnalisysTemplate { get; set; }
+        public long? IdAnalisysTemplate { get; set; }
     }
 
     [SubSonicTableNameOverride("MethodicGroups")]
     public class MethodicGroup : EntityBase<MethodicGroup>
     {
-        [SubSonicStringLength(1024)]
+        [SubSonicStringLength(255)]
         public string Name { get; set; }
     }
 
@@ -138,7 +138,7 @@ namespace DataAccess.Entities
         public string Designation { get; set; }
         public int Type { get; set; }
         public int IsSerieValue { get; set; }
-        [SubSonicStringLength(1024), SubSonicNullString]
+        [SubSonicNullString]
         public string Value { get; set; }
     }
 
@@ -146,7 +146,7 @@ namespace DataAccess.Entities
     public class Reagent : EntityBase<Reagent>
     {
         public long IdMethodic { get; set; }
-        [SubSonicStringLength(1024)]
+        [SubSonicStringLength(255)]
         public string Name { get; set; }
         [SubSonicStringLength(1024), SubSonicNullString]
         public string Designation { get; set; }
@@ -245,7 +245,7 @@ namespace DataAccess.Entities
     [SubSonicTableNameOverride("ResultCalculationFunctions")]
     public class ResultCalculationFunction : EntityBase<ResultCalculationFunction>
     {
-        [SubSonicStringLength(1024)]
+        [SubSonicStringLength(1024), SubSonicNullString]
         public string FileName { get; set; }
     }
 
@@ -288,15 +288,15 @@ namespace DataAccess.Entities
     [SubSonicTableNameOverride("FilterFunctions")]
     public class FilterFunction : EntityBase<FilterFunction>
     {
-        [SubSonicStringLength(1024)]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string Name { get; set; }
-        [SubSonicStringLength(1024), SubSonicNullString]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string DeviceModelName { get; set; }
-        [SubSonicNullString]
+        [SubSonicStringLength(1024), SubSonicNullString]
         public string Description { get; set; }
-        [SubSonicStringLength(1000), SubSonicNullString]
+        [SubSonicStringLength(1024), SubSonicNullString]
         public string ExePath { get; set; }
-        [SubSonicStringLength(1000), SubSonicNullString]
+        [SubSonicStringLength(1024), SubSonicNullString]
         public string ClassPath { get; set; }
     }
 
@@ -304,9 +304,9 @@ namespace DataAccess.Entities
     public class FilterFunctionParameter : EntityBase<FilterFunctionParameter>
     {
         public long IdFilterFunction { get; set; }
-        [SubSonicStringLength(1024)]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string Name { get; set; }
-        [SubSonicStringLength(1024), SubSonicNullString]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string Designation { get; set; }
     }
 
@@ -315,7 +315,7 @@ namespace DataAccess.Entities
     {
         public long IdFilterFunctionParameter { get; set; }
         public long IdMethodic { get; set; }
-        [SubSonicStringLength(1024), SubSonicNullString]
+        [SubSonicNullString]
         public string Value { get; set; }
     }
 
@@ -376,7 +376,7 @@ namespace DataAccess.Entities
     public class MatrixSource : EntityBase<MatrixSource>
     {
         public long IdMatrix { get; set; }
-        [SubSonicStringLength(1024), SubSonicNullString]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string DeviceResultName { get; set; }
         public long? IdResultFunctionParameter { get; set; }
         public long? IdTest { get; set; }
@@ -388,7 +388,7 @@ namespace DataAccess.Entities
         public long IdMatrixRecord { get; set; }
         public long IdMatrixClauseColumn { get; set; }
         public long? IdAvailableValue { get; set; }
-        [SubSonicStringLength(1024), SubSonicNullString]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string ClauseValue { get; set; }
     }
 
@@ -398,7 +398,7 @@ namespace DataAccess.Entities
         public long IdMatrixRecord { get; set; }
         public long IdMatrixResultColumn { get; set; }
         public long? IdAvailableValue { get; set; }
-        [SubSonicStringLength(1024), SubSonicNullString]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string TestValue { get; set; }
     }
 

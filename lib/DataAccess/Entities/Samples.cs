@@ -39,9 +39,9 @@ namespace DataAccess.Entities
         public string AdditionalInfo { get; set; }
         public DateTime CreatedOn { get; set; }
         public DateTime ModifiedOn { get; set; }
-        [SubSonicStringLength(255)]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string CreatedBy { get; set; }
-        [SubSonicStringLength(255)]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string ModifiedBy { get; set; }
 
         [SubSonicIgnore]
@@ -296,9 +296,9 @@ namespace DataAccess.Entities
         public string LisId { get; set; }
         public DateTime CreatedOn { get; set; }
         public DateTime ModifiedOn { get; set; }
-        [SubSonicStringLength(255)]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string CreatedBy { get; set; }
-        [SubSonicStringLength(255)]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string ModifiedBy { get; set; }
     }
 
@@ -445,9 +445,9 @@ namespace DataAccess.Entities
         public int PrintsCount { get; set; }
         public DateTime CreatedOn { get; set; }
         public DateTime ModifiedOn { get; set; }
-        [SubSonicStringLength(255)]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string CreatedBy { get; set; }
-        [SubSonicStringLength(255)]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string ModifiedBy { get; set; }
 
         public SampleOrder Order
@@ -524,7 +524,7 @@ namespace DataAccess.Entities
         public long IdResult { get; set; }
         public long IdTest { get; set; }
         public long? IdEnum { get; set; }
-        [SubSonicStringLength(1024), SubSonicNullString]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string ResultValue { get; set; }
         public bool IsError { get; set; }
         [SubSonicNullString]

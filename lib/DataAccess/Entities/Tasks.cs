@@ -119,7 +119,7 @@ namespace DataAccess.Entities
         [SubSonicNullString]
         public string ErrorMessage { get; set; }
         public DateTime CreatedOn { get; set; }
-        [SubSonicStringLength(255)]
+        [SubSonicStringLength(255), SubSonicNullString]
         public string CreatedBy { get; set; }
 
         public Methodic Methodic
@@ -329,7 +329,7 @@ namespace DataAccess.Entities
 
         public long IdSerie { get; set; }
         public long IdConfParam { get; set; }
-        [SubSonicStringLength(1024), SubSonicNullString]
+        [SubSonicNullString]
         public string Value { get; set; }
 
         [SubSonicIgnore]

@@ -56,10 +56,13 @@ namespace ControlLibrary.DataGridExtensions.DataGridFilters
                 }
                 var filter = new DataGridColumnFilter(this, new DateTimeFilterViewModel(path));
                 filters.Add(column, filter);
+                // The old header leaves its header cell before it goes into the new one.
+                var caption = column.Header;
+                column.Header = null;
                 var header = new DockPanel();
                 DockPanel.SetDock(filter, Dock.Right);
                 header.Children.Add(filter);
-                header.Children.Add(new ContentControl { Content = column.Header });
+                header.Children.Add(new ContentControl { Content = caption });
                 column.Header = header;
                 var handler = FilterRegistered;
                 if (handler != null)
