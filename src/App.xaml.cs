@@ -769,7 +769,7 @@ namespace Rotor
                                                      {
                                                          if (!Methodic.Exists(o => o.Status == 1 || o.Status == 2))
                                                          {
-                                                             Shugar.ShowInfoMessage(Properties.Resources.NotActiveMethodics);
+                                                             Helpers.Shugar.ShowInfoMessage(Rotor.Properties.Resources.NotActiveMethodics);
                                                              return null;
                                                          }
 
@@ -994,7 +994,7 @@ namespace Rotor
 
         static void MainWindowClosing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            if (!Shugar.YesNoConfirm(Rotor.Properties.Resources.ConfirmExitMessage))
+            if (!Helpers.Shugar.YesNoConfirm(Rotor.Properties.Resources.ConfirmExitMessage))
             {
                 e.Cancel = true;
             }
@@ -1095,12 +1095,12 @@ namespace Rotor
 						{
 							unInitializableDevices.Add(d);
 							MessageDialog.ShowError(e.Message, e.Caption);
-							Shugar.ShowErrorMessage(string.Format(Rotor.Properties.Resources.FailToInitializeDriver, d.Name));
+							Helpers.Shugar.ShowErrorMessage(string.Format(Rotor.Properties.Resources.FailToInitializeDriver, d.Name));
 						}
 						catch (Exception)
 						{
 							unInitializableDevices.Add(d);
-							Shugar.ShowErrorMessage(string.Format(Rotor.Properties.Resources.FailToInitializeDriver, d.Name));
+							Helpers.Shugar.ShowErrorMessage(string.Format(Rotor.Properties.Resources.FailToInitializeDriver, d.Name));
 						}
 					}
 
@@ -1194,7 +1194,7 @@ namespace Rotor
                 deviceModel.Initialize(AppLog);
                 if (!deviceModel.IsInitialized)
                 {
-                    Shugar.ShowErrorMessage(string.Format(Rotor.Properties.Resources.FailToInitializeDriver, deviceModel.Name));
+                    Helpers.Shugar.ShowErrorMessage(string.Format(Rotor.Properties.Resources.FailToInitializeDriver, deviceModel.Name));
                 }
             }
             finally

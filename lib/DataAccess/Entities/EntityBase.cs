@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using SubSonic.DataProviders;
-using SubSonic.Query;
 using SubSonic.Repository;
 using SubSonic.SqlGeneration.Schema;
 
@@ -29,7 +28,7 @@ namespace DataAccess.Entities
 
         private long id;
 
-        // null: not known yet (a row built by a query outside this class); then the database decides.
+        // null: not known (e.g. an object given an explicit Id): then the database decides.
         private bool? isNew;
 
         [SubSonicPrimaryKey]

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using Analysis;
 using AstmLib.Messages;
 using AstmLib.Specifications.Results;
 using ControlLibrary.Popups;

@@ -19,7 +19,6 @@ using Rotor.Process.Registration.Localization;
 using Rotor.Process.Registration.View;
 using ControlLibrary.Popups;
 using Utilities.MVVM;
-using Entities.Session;
 
 
 namespace Rotor.Process.Registration.ViewModel
