@@ -62,6 +62,9 @@ CREATE TABLE DeviceModel (
   Name VARCHAR(255) NOT NULL,
   PRIMARY KEY (Id)
 ) ENGINE = InnoDB DEFAULT CHARSET = utf8;
+-- The model of the device driver shipped in the program's Drivers folder (stubs/DeviceDriver); the program
+-- initializes a model at start only when it has a row here and an active device (added under Administration).
+INSERT INTO DeviceModel (Name) VALUES ('Stand-in PCR');
 
 CREATE TABLE Device (
   Id BIGINT(20) NOT NULL AUTO_INCREMENT,

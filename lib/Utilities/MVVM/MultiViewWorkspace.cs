@@ -5,28 +5,39 @@ using System.Windows;
 namespace Utilities.MVVM
 {
     /// <summary>
-    /// A workspace with its own view (MainContent, created here with this as DataContext) that can show a child
-    /// workspace's view in its place (ChangeContent) until the child closes or ShowPreviousContent is called.
+    /// A workspace with its own view (MainContent, created when first asked for) that can show a child workspace's
+    /// view in its place (ChangeContent) until the child closes or ShowPreviousContent is called.
     /// </summary>
     public abstract class MultiViewWorkspace<TView> : WorkspaceViewModel, IMultiViewWorkspace
         where TView : FrameworkElement, new()
     {
         private IMultiViewWorkspace child;
+        private TView mainContent;
 
-        protected MultiViewWorkspace()
+        public TView MainContent
         {
-            MainContent = new TView();
-            MainContent.DataContext = this;
+            get
+            {
+                if (mainContent == null)
+                    mainContent = new TView();
+                return mainContent;
+            }
         }
 
-        public TView MainContent { get; private set; }
-
         /// <summary>
-        /// The view shown now: MainContent, or the current view of the child workspace.
+        /// The view shown now: MainContent, or the current view of the child workspace. MainContent gets this view
+        /// model as its DataContext here, once the derived constructors have set the properties it binds.
         /// </summary>
         public FrameworkElement Content
         {
-            get { return child != null ? child.Content : MainContent; }
+            get
+            {
+                if (child != null)
+                    return child.Content;
+                if (MainContent.DataContext == null)
+                    MainContent.DataContext = this;
+                return MainContent;
+            }
         }
 
         /// <summary>

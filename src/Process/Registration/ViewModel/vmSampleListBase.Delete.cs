@@ -3,6 +3,7 @@ using System.Linq;
 using CommonLib;
 using DataAccess.Entities;
 using Rotor.Helpers;
+using Rotor.Process.Registration.Localization;
 
 namespace Rotor.Process.Registration.ViewModel
 {
