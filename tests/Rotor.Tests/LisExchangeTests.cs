@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using AstmLib.Defines;
+using DataAccess.Entities;
+using DataAccess.Enums;
 using AstmLib.Hardware.TcpIp;
 using AstmLib.Records;
 using Rotor.ASTM;
@@ -166,6 +170,97 @@ namespace Rotor.Tests
                     driver.Stop();
                 }
             }
+        }
+    }
+
+    // J19 through the program's driver, with Settings in TCP/IP client mode pointed at the peer.
+    [Collection("Database")]
+    public class LisDataExchangeDriverTests : IDisposable
+    {
+        private readonly LisPeer peer = new LisPeer();
+
+        public LisDataExchangeDriverTests(DatabaseFixture db)
+        {
+        }
+
+        // StandBy with the settings at the peer; in import mode the driver first asks for all pending orders.
+        private string StandBy()
+        {
+            var s = (ApplicationSettingsBase)typeof(LisDataExchangeDriver).Assembly.GetType("Rotor.Properties.Settings", true)
+                .GetProperty("Default").GetValue(null);
+            s["IsLisDataExchangeActivated"] = true;
+            s["AstmPhysicalLayer"] = (int)E_AstmPhysicalLayer.TcpIp;
+            s["AstmTcpIpMode"] = (int)E_TcpIpMode.Client;
+            s["AstmIpAddress"] = "127.0.0.1";
+            s["AstmPortNumber"] = peer.Port;
+            s["AstmDoPing"] = false;
+            s["AstmMode"] = (int)E_AstmMode.Import;
+            s["AstmSenderId"] = "ROTOR";
+            s["AstmReceiverId"] = "LIS";
+            s["AstmAccessPassword"] = "";
+            s["AstmEncoding"] = "windows-1251";
+            s["UsePrefix"] = false;
+            s["UseSuffix"] = false;
+            LisDataExchangeDriver.StandBy();
+            Assert.True(peer.Accept(10000));
+            return peer.Receive();
+        }
+
+        public void Dispose()
+        {
+            LisDataExchangeDriver.Shutdown();
+            peer.Dispose();
+        }
+
+        [Fact]
+        public void StandBy_ConnectsAndAsksTheLisForAllOrders()
+        {
+            string request = StandBy();
+            Assert.StartsWith("H|\\^&|||ROTOR|||||LIS||P|LIS2-A2|", request);
+            Assert.EndsWith("\rQ|1|ALL||||||||||O\rL|1|N\r", request);
+            Assert.True(LisDataExchangeDriver.CanImportSamplesFromLis());
+        }
+
+        [Fact]
+        public void QueryForUnknownSample_GetsTheEmptyReply()
+        {
+            StandBy();
+            peer.Send("H|\\^&|||LIS\rQ|1|^NOSUCH" + Guid.NewGuid().ToString("N").Substring(0, 8) + "^||||||||||O\rL|1|N\r", false);
+            string reply = peer.Receive();
+            Assert.StartsWith("H|\\^&|||ROTOR|||||LIS|", reply);
+            Assert.EndsWith("\rL|1|I\r", reply);
+        }
+
+        [Fact]
+        public void SampleResults_ReachTheLisAsHPORL()
+        {
+            string unique = Guid.NewGuid().ToString("N").Substring(0, 8);
+            var methodic = new Methodic { Name = "M " + unique, ShortName = "M", Code = "M" + unique };
+            methodic.Save();
+            var test = new Test { IdMethodic = methodic.Id, Name = "T", Designation = "T", Code = "T1", Type = (int)E_ValueType.Numeric, Unit = "copies/ml" };
+            test.Save();
+            var patient = new Patient { Info = "Petrov Petr Petrovich", Sex = (int)Sex.Male, Birthday = new DateTime(1980, 5, 17), LisId = "L" + unique };
+            patient.Save();
+            var sample = new Sample { Prefix = "", Number = "N" + unique, Suffix = "", IdPatient = patient.Id, SamplingDate = new DateTime(2024, 3, 1), SenderInfo = "Dept 3", SenderOrganization = "Clinic 1" };
+            sample.Save();
+            var order = new SampleOrder { IdSample = sample.Id, IdMethodic = methodic.Id, Status = (int)OrderStatus.Processed, LisUserField = "UF", CreatedOn = new DateTime(2024, 3, 1, 10, 20, 30) };
+            order.Save();
+            var result = new SampleResult { IdOrder = order.Id, ResultStatus = (int)ResultStatus.Successful };
+            result.Save();
+            new SampleResultSet { IdResult = result.Id, IdTest = test.Id, ResultValue = "1,5E+03" }.Save();
+            StandBy();
+
+            LisDataExchangeDriver.SendSampleResultsToLis(result);
+
+            var lines = peer.Receive().Split('\r');
+            Assert.Equal(new[]
+            {
+                "P|1|L" + unique + "|" + patient.Id + "||Petrov^Petr^Petrovich||19800517|M",
+                "O|1|N" + unique + "||^^^M" + unique + "||20240301102030|20240301|||Dept 3||||Clinic 1||||UF|||||||P",
+                "R|1|^^^M" + unique + "^T1|1500|copies/ml||||F",
+                "L|1|N",
+                ""
+            }, lines.Skip(1));
         }
     }
 }
