@@ -11,12 +11,6 @@ namespace DeviceDriverLib
             Caption = caption;
         }
 
-        public DriverInitializationException(string message, string caption, Exception innerException)
-            : base(message, innerException)
-        {
-            Caption = caption;
-        }
-
         public string Caption { get; private set; }
     }
 
@@ -40,16 +34,14 @@ namespace DeviceDriverLib
         public string Name { get; private set; }
     }
 
-    // A sample holder a device model can run (a rotor or a plate) and its number of positions.
+    // A sample holder a device model can run (a rotor or a plate).
     public class DeviceUnit
     {
-        public DeviceUnit(string name, int positionCount)
+        public DeviceUnit(string name)
         {
             Name = name;
-            PositionCount = positionCount;
         }
 
         public string Name { get; private set; }
-        public int PositionCount { get; private set; }
     }
 }

@@ -27,8 +27,8 @@ namespace DeviceDriver
 
         private static readonly DeviceUnit[] units =
         {
-            new DeviceUnit("36-луночный ротор", 36),
-            new DeviceUnit("72-луночный ротор", 72)
+            new DeviceUnit("36-луночный ротор"),
+            new DeviceUnit("72-луночный ротор")
         };
 
         private ISimpleLogger log;

@@ -20,10 +20,6 @@ namespace Wintellect.PowerCollections
 
     public class Triple<TFirst, TSecond, TThird>
     {
-        public Triple()
-        {
-        }
-
         public Triple(TFirst first, TSecond second, TThird third)
         {
             First = first;

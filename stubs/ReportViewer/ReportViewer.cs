@@ -22,11 +22,9 @@ namespace Microsoft.Reporting.WinForms
     {
         public ReportDataSource(string name, object value)
         {
-            Name = name;
             Value = value;
         }
 
-        public string Name { get; private set; }
         public object Value { get; private set; }
     }
 

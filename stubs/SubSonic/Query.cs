@@ -508,11 +508,6 @@ namespace SubSonic.Query
             return Add((b, s, c) => value == null ? c + " IS NULL" : c + " = " + b.Add(value));
         }
 
-        public SqlQuery IsNotEqualTo(object value)
-        {
-            return Add((b, s, c) => value == null ? c + " IS NOT NULL" : c + " <> " + b.Add(value));
-        }
-
         public SqlQuery IsGreaterThan(object value)
         {
             return Compare(">", value);

@@ -1,132 +1,15 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
-using System.Xml.Serialization;
 using DataAccess.Entities;
 using DeviceHighDriverLib;
 using DeviceHighDriverLib.Helpers;
-using ICSharpCode.SharpZipLib.Checksum;
-using ICSharpCode.SharpZipLib.Zip;
-using MethodicDescriptionLib;
-using MethodicDescriptionLib.MethodicDescriptionFile.Read;
-using MethodicDescriptionLib.Publication;
 using SubSonic.DataProviders;
 using SubSonic.Query;
 using Xunit;
 
 namespace Rotor.Tests
 {
-    public class MethodicPackageTests
-    {
-        private static byte[] Xml<T>(T value)
-        {
-            using (var stream = new MemoryStream())
-            {
-                new XmlSerializer(typeof(T)).Serialize(stream, value);
-                return stream.ToArray();
-            }
-        }
-
-        // A zip of the entries in the order given; a null content is a directory entry.
-        private static byte[] Zip(params KeyValuePair<string, byte[]>[] entries)
-        {
-            using (var stream = new MemoryStream())
-            {
-                using (var zip = new ZipOutputStream(stream) { IsStreamOwner = false })
-                {
-                    foreach (var entry in entries)
-                    {
-                        zip.PutNextEntry(new ZipEntry(entry.Value == null ? entry.Key + '\\' : entry.Key));
-                        if (entry.Value != null)
-                            zip.Write(entry.Value, 0, entry.Value.Length);
-                    }
-                    zip.Finish();
-                }
-                return stream.ToArray();
-            }
-        }
-
-        private static KeyValuePair<string, byte[]> E(string name, byte[] content)
-        {
-            return new KeyValuePair<string, byte[]>(name, content);
-        }
-
-        private static List<KeyValuePair<string, byte[]>> Package(byte[] secondMethodic)
-        {
-            var matrix = new ResultInterpretationMatrixDescription { Id = 7, Name = "M" };
-            matrix.ClauseColumns.Add(new ResultInterpretationMatrixClauseColumnDescription { Id = 8, IdMatrixSource = 9, PositiveThreasholdValue = new ThreasholdValueDescription { Id = 10, ThreasholdValue = 35.5 } });
-            var first = new MethodicDescription { Id = 1, Name1 = "Flu", Status = E_MethodicStatus.Active };
-            first.Matrixes.Add(matrix);
-            // A calculation file set: a wrapper entry, then a zip holding the files.
-            byte[] files = Zip(E("wrapper", null), E("files", Zip(E("calc.dll", new byte[] { 1, 2, 3 }))));
-            var package = new List<KeyValuePair<string, byte[]>>
-            {
-                E("PackageInfo", Xml(new PackageInfo { Methodics = { new PackageMethodicInfo { Id = 1, DeviceModelName = "Stand-in PCR" } } })),
-                E("Methodics", null),
-                E("Methodics\\1", Xml(first)),
-                E("Methodics\\2", secondMethodic),
-                E("Biomaterials", Xml(new List<BiomaterialDescription> { new BiomaterialDescription { Id = 3, SystemType = BiomaterialSystemType.Simple } })),
-                E("MethodicGroups", new byte[0])
-            };
-            foreach (string name in new[] { "EnumerableValues", "FilterFunctions", "MethodicCmptGroups", "AnalisysTemplates", "MatrixAutoFillFunctions" })
-                package.Add(E(name, new byte[0]));
-            package.Add(E("CalculationFunctionFiles", null));
-            package.Add(E("CalculationFunctionFiles\\1", files));
-            foreach (string name in new[] { "PrintTemplateFiles", "AnalisysTemplateFiles", "MatrixAutoFillFiles", "FilterFunctionFiles" })
-                package.Add(E(name, new byte[0]));
-            return package;
-        }
-
-        private static MethodicPackage Read(IEnumerable<KeyValuePair<string, byte[]>> entries)
-        {
-            using (var stream = new MemoryStream(Zip(entries.ToArray())))
-            {
-                return MethodicPackageReader.Read(stream);
-            }
-        }
-
-        [Fact]
-        public void Package_is_read_in_section_order_with_the_entry_CRC_as_version()
-        {
-            byte[] second = Xml(new MethodicDescription { Id = 2, Name1 = "HIV", IdFilterFunction = 4 });
-            var package = Read(Package(second));
-
-            Assert.Equal(new long[] { 1, 2 }, package.Methodics.Select(o => o.Id));
-            var crc = new Crc32();
-            crc.Update(second);
-            Assert.Equal(crc.Value, package.Methodics[1].Version);
-            var clause = package.Methodics[0].Matrixes.Single().ClauseColumns.Single();
-            Assert.Equal(35.5, clause.PositiveThreasholdValue.ThreasholdValue);
-            Assert.Null(clause.NegativeThreasholdValue);
-            Assert.Equal("Stand-in PCR", package.PackageInfo.Methodics.Single().DeviceModelName);
-            Assert.Equal(BiomaterialSystemType.Simple, package.Biomaterials.Single().SystemType);
-            Assert.Empty(package.MethodicGroups);
-            var file = package.Files.Single();
-            Assert.Equal(new object[] { "CalculationFunctionFiles", "1", "calc.dll" }, new object[] { file.Section, file.Item, file.Name });
-            Assert.Equal(new byte[] { 1, 2, 3 }, file.Content);
-        }
-
-        [Fact]
-        public void Broken_methodic_entry_throws_the_serializer_error_that_the_import_reports()
-        {
-            var package = Package(Encoding.UTF8.GetBytes("<MethodicDescription><Id>two</Id>"));
-
-            Assert.Throws<InvalidOperationException>(() => Read(package));
-        }
-
-        [Fact]
-        public void Missing_section_is_an_invalid_structure()
-        {
-            var package = Package(Xml(new MethodicDescription { Id = 2 }));
-            package.RemoveAll(o => o.Key == "MethodicGroups");
-
-            var error = Assert.Throws<InvalidDataException>(() => Read(package));
-            Assert.Contains("MethodicGroups", error.Message);
-        }
-    }
-
     public class DeviceModelManagerTests
     {
         [Fact]

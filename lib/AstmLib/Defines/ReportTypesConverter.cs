@@ -18,11 +18,6 @@ namespace AstmLib.Defines
             new KeyValuePair<ReportTypes, string>(ReportTypes.Repeat, "C")
         };
 
-        public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
-        {
-            return destinationType == typeof(string) || base.CanConvertTo(context, destinationType);
-        }
-
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
             if (destinationType == typeof(string) && value is ReportTypes)

@@ -255,7 +255,7 @@ namespace DataAccess.Entities
             get { return Entity.CreatedOn; }
         }
 
-        /// <summary>The orders made together with the sample, null when there are none.</summary>
+        /// <summary>All orders of the sample, the new ones among them; null when there are none.</summary>
         public IEnumerable<SampleOrder> SampleOrders { get; set; }
 
         public void UpdateLite()
@@ -271,7 +271,7 @@ namespace DataAccess.Entities
             Entity.Save();
             if (SampleOrders != null)
             {
-                foreach (var order in SampleOrders)
+                foreach (var order in SampleOrders.Where(o => o.IsNew()))
                 {
                     order.Sample = Entity;
                     order.Save();
@@ -396,12 +396,18 @@ namespace DataAccess.Entities
             }
         }
 
+        // Each result keeps this order, so a deleted order can still be reported with its results.
         public IEnumerable<SampleResult> SampleResults
         {
             get
             {
                 var id = Id;
-                return Children<SampleResult>(o => o.IdOrder == id);
+                var results = Children<SampleResult>(o => o.IdOrder == id);
+                foreach (var result in results)
+                {
+                    result.Order = this;
+                }
+                return results;
             }
         }
 
@@ -453,6 +459,7 @@ namespace DataAccess.Entities
         public SampleOrder Order
         {
             get { return Reference(ref order, IdOrder); }
+            internal set { order = value; }
         }
 
         public IEnumerable<SampleResultSet> SampleResultSets

@@ -4,11 +4,6 @@ namespace DataAccess.Entities
 {
     // Column names of the tables and views for the query builder: XColumn is the bare name,
     // XColumnQualifiedName the name with its table.
-    public static class ArchivedDeviceTaskMethodicPositionsTable
-    {
-        public const string IdReagentRepeatColumn = "IdReagentRepeat";
-    }
-
     public static class ArchivedSamplesTable
     {
         public const string IdColumnQualifiedName = "`ArchivedSamples`.`Id`";
@@ -35,6 +30,7 @@ namespace DataAccess.Entities
     public static class DeviceTaskMethodicPositionsTable
     {
         public const string IdSampleColumn = "IdSample";
+        public const string IdReagentRepeatColumn = "IdReagentRepeat";
     }
 
     public static class DeviceTaskMethodicsTable

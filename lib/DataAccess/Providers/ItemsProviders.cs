@@ -94,8 +94,8 @@ namespace DataAccess.Providers
         protected SqlQuery SortedQuery()
         {
             var query = BuildQuery();
-            var column = Table.GetColumn(UntypedSortField);
-            var name = column != null ? column.QualifiedName : UntypedSortField;
+            // Bare: a query qualifies it with its own table, also where the order is reused (the samples report).
+            var name = UntypedSortField;
             if (SortDirection == ListSortDirection.Ascending)
             {
                 query.OrderAsc(name);

@@ -18,8 +18,6 @@ namespace DataAccess.Providers
         public DateTime CreatedOn { get; set; }
         public string BiomaterialName { get; set; }
         public string PatientInfo { get; set; }
-        public string PatientInfoEx { get; set; }
-        public string PatientExtId { get; set; }
 
         public IEnumerable<SampleTaskOrder> SampleTaskOrders { get; internal set; }
 
@@ -43,7 +41,6 @@ namespace DataAccess.Providers
         public long IdTask { get; set; }
         public string MethodicName { get; set; }
         public DateTime ResultCreatedOn { get; set; }
-        public int PrintsCount { get; set; }
 
         public List<SampleResultSet> GetResultSets()
         {
@@ -147,7 +144,7 @@ namespace DataAccess.Providers
         {
             var values = new List<object>();
             var sql = "SELECT so.IdSample, so.Id AS IdOrder, sr.Id AS IdResult, sr.IdTask, m.ShortName AS MethodicName,"
-                + " sr.CreatedOn AS ResultCreatedOn, sr.PrintsCount" + Results.Replace(" WHERE ", " JOIN Methodics m ON m.Id = so.IdMethodic WHERE ")
+                + " sr.CreatedOn AS ResultCreatedOn" + Results.Replace(" WHERE ", " JOIN Methodics m ON m.Id = so.IdMethodic WHERE ")
                 + Conditions(values) + " AND so.IdSample IN (" + string.Join(", ", ids.Select(o => { values.Add(o); return "@" + values.Count; })) + ")"
                 + " ORDER BY sr.Id";
             var orders = Query<SampleTaskOrder>(sql, values).ToLookup(o => o.IdSample);
@@ -161,8 +158,6 @@ namespace DataAccess.Providers
                 CreatedOn = o.CreatedOn,
                 BiomaterialName = o.BiomaterialName,
                 PatientInfo = o.PatientInfo,
-                PatientInfoEx = o.PatientInfoEx,
-                PatientExtId = o.PatientExtId,
                 SampleTaskOrders = orders[o.Id].ToList()
             });
             return InOrder(samples, ids, o => o.Id);

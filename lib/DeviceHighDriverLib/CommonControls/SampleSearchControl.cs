@@ -9,7 +9,7 @@ using DataAccess.Entities;
 
 namespace DeviceHighDriverLib.CommonControls
 {
-    // Finds a sample by the id typed in and makes it the SelectedSample of the DataContext. The
+    // Finds a sample by the id typed in and hands it to the DataContext's FindedSample, else makes it its SelectedSample. The
     // DataContext's SampleSearchExpression (Func<Sample, bool>), when present, limits the search;
     // a sample that is not found is given as a new, unsaved one. A DataContext that lists its
     // samples (Samples) gets the listed item of that sample.
@@ -66,7 +66,7 @@ namespace DeviceHighDriverLib.CommonControls
                 .OrderByDescending(o => o.CreatedOn)
                 .FirstOrDefault() ?? new Sample { Prefix = idControl.Prefix, Number = number, Suffix = idControl.Suffix };
 
-            PropertyInfo selected = type.GetProperty("SelectedSample");
+            PropertyInfo selected = type.GetProperty("FindedSample") ?? type.GetProperty("SelectedSample");
             if (selected == null || !selected.CanWrite)
                 return;
             object value = found;

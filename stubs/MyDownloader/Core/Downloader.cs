@@ -74,8 +74,6 @@ namespace MyDownloader.Core
         public string LocalFile { get; private set; }
         public Dictionary<string, object> ExtendedProperties { get; private set; }
         public bool IsEnded { get; private set; }
-        // The failure of the download, null when it succeeded.
-        public Exception LastError { get; private set; }
 
         // Returns at once; the download runs on a worker thread, which raises Ending when it is
         // over, whether it succeeded or not.
@@ -96,9 +94,9 @@ namespace MyDownloader.Core
                     source.CopyTo(target);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                LastError = ex;
+                // A failed download leaves no complete file; the caller finds it missing or unreadable.
             }
             started.WaitOne();
             Thread.Sleep(EndingDelayMilliseconds);

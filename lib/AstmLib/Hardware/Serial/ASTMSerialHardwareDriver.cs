@@ -9,20 +9,7 @@ namespace AstmLib.Hardware.Serial
 {
     public class SerialPortSettings
     {
-        public SerialPortSettings()
-        {
-            PortName = "COM1";
-            BaudRate = 9600;
-            Parity = Parity.None;
-            DataBits = 8;
-            StopBits = StopBits.One;
-        }
-
         public string PortName { get; set; }
-        public int BaudRate { get; set; }
-        public Parity Parity { get; set; }
-        public int DataBits { get; set; }
-        public StopBits StopBits { get; set; }
     }
 
     // ASTM over a serial port (E1381 defaults: 9600 8N1).
@@ -53,7 +40,7 @@ namespace AstmLib.Hardware.Serial
         public override void Open()
         {
             closed = false;
-            port = new SerialPort(Settings.PortName, Settings.BaudRate, Settings.Parity, Settings.DataBits, Settings.StopBits);
+            port = new SerialPort(Settings.PortName, 9600, Parity.None, 8, StopBits.One);
         }
 
         public override void Close()

@@ -401,15 +401,15 @@ namespace Rotor.Process.Admin.DataBaseArchiver
                 }
 
                 long dtmId = dtm.Id;
-                // Reagent repeats are found through rows of the archived positions table that
-                // carry this methodic's Id.
+                // Reagent repeats are found through this methodic's live positions; they are
+                // archived before the positions that refer to them.
                 List<ReagentRepeat> reagentRepeats = 
                     new Select(provider)
                         .From<ReagentRepeat>()
                         .Where(ReagentRepeatsTable.IdColumn)
-                        .In(new Select(provider, ArchivedDeviceTaskMethodicPositionsTable.IdReagentRepeatColumn)
-                                .From<ArchivedDeviceTaskMethodicPosition>()
-                                .Where<ArchivedDeviceTaskMethodicPosition>(o => o.IdTaskMethodic == dtmId))
+                        .In(new Select(provider, DeviceTaskMethodicPositionsTable.IdReagentRepeatColumn)
+                                .From<DeviceTaskMethodicPosition>()
+                                .Where<DeviceTaskMethodicPosition>(o => o.IdTaskMethodic == dtmId))
                         .ToList<ReagentRepeat>();
                 
                 foreach (ReagentRepeat repeat in reagentRepeats)

@@ -25,6 +25,13 @@ namespace Rotor.Process.Admin.ViewModel
             get { return DateTime.Today; }
         }
 
+        private ObjectRelayCommand archiveCommand;
+
+        public ObjectRelayCommand ArchiveCommand
+        {
+            get { return archiveCommand ?? (archiveCommand = new ObjectRelayCommand(o => Archive())); }
+        }
+
         public static void Show()
         {
             PopupDialog.Show(new vmDatabaseCleanup());

@@ -37,6 +37,23 @@ namespace Rotor.Process.Analysis.ViewModel
             Runs = task.DeviceTaskMethodics.Select(o => new RunData(o, deviceModel)).ToList();
             SelectedRun = Runs.FirstOrDefault();
             MainContent.ResultsVisibility = noResults ? Visibility.Collapsed : Visibility.Visible;
+            App.EventsManager.OnRefreshResultList += EventsManager_OnRefreshResultList;
+        }
+
+        private void EventsManager_OnRefreshResultList(object sender, Interoperability.DataEventArgs<KeyValuePair<long, IEnumerable<SampleResult>>> e)
+        {
+            if (e.Data.Key != Task.Id)
+                return;
+            foreach (var run in Runs)
+            {
+                run.Results.RefreshStatuses(e.Data.Value);
+                run.Results.OnResultListPropertyChanged();
+            }
+        }
+
+        protected override void OnDispose()
+        {
+            App.EventsManager.OnRefreshResultList -= EventsManager_OnRefreshResultList;
         }
 
         public DeviceTask Task { get; private set; }

@@ -44,9 +44,8 @@ namespace Rotor.Process.Processing.ViewModel {
         public abstract string Name { get; set; }
         #endregion
         public override string ToString() {
-            // String values are rendered quoted, e.g. abc becomes 'abc', while IdParam renders ids
-            // bare, e.g. 42.
-            return string.Format("'{0}'", Name);
+            // The value is bound as a query parameter (vmStatisticsReport.BuildIn), so it is not quoted.
+            return Name;
         }
     }
 

@@ -114,8 +114,9 @@ namespace Rotor.Process.Registration.ViewModel
         /// <param name="sample">Сохраненная проба</param>
         protected override void sampleRegistration_SampleSaved(SampleWS sample)
         {
-            // The sample is updated before the base handling sees it.
+            // The sample is updated before the base handling sees it; the list is read again so a new one is in it.
             sample.Update();
+            RefreshSamples();
             base.sampleRegistration_SampleSaved(sample);
         }
         

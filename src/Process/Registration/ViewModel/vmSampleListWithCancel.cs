@@ -7,7 +7,6 @@ using Rotor.Process.Registration.View;
 using Rotor.Process.Registration.ViewModel;
 using DataAccess.Entities;
 using DataAccess.Enums;
-using MethodicDescriptionLib.MethodicDescriptionFile.Read;
 using Rotor;
 using Rotor.Helpers;
 

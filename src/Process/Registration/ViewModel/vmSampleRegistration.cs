@@ -37,7 +37,11 @@ namespace Rotor.Process.Registration.ViewModel
             PatientExternalId = patient == null ? "" : patient.ExternalId;
 
             Methodics = Methodic.Find(o => o.Status == 1 || o.Status == 2).OrderBy(o => o.ShortName).ToList();
-            OrderedMethodicIds = new HashSet<long>(sample.SampleOrders.Select(o => o.IdMethodic));
+            // The orders the sample has: in a list of unsaved samples its Orders, else the stored ones.
+            existingOrders = (sample.OrdersInitiated
+                ? sample.Orders.Select(o => new SampleOrder { Id = o.Id, IdSample = o.SampleId, IdMethodic = o.MethodicId, IdTaskMethodic = o.IdTaskMethodic < 0 ? (long?)null : o.IdTaskMethodic, Status = (int)o.OrderStatus })
+                : sample.SampleOrders).ToList();
+            OrderedMethodicIds = new HashSet<long>(existingOrders.Select(o => o.IdMethodic));
             SelectedMethodics = new ObservableCollection<Methodic>(Methodics.Where(o => OrderedMethodicIds.Contains(o.Id)));
             SelectedMethodics.CollectionChanged += (s, e) => OnPropertyChanged("Biomaterials");
             selectedBiomaterial = sample.IdBiomaterial > 0 ? sample.Biomaterial : null;
@@ -60,6 +64,7 @@ namespace Rotor.Process.Registration.ViewModel
         public IList<Methodic> Methodics { get; private set; }
         public ObservableCollection<Methodic> SelectedMethodics { get; private set; }
         private HashSet<long> OrderedMethodicIds { get; set; }
+        private readonly List<SampleOrder> existingOrders;
 
         /// <summary>The biomaterials every chosen methodic accepts (all when none is chosen).</summary>
         public IEnumerable<Biomaterial> Biomaterials
@@ -133,8 +138,9 @@ namespace Rotor.Process.Registration.ViewModel
                 SavePatient();
             Entity.BiomaterialName = selectedBiomaterial.Name;
             Entity.EndEdit();
-            Sample.SampleOrders = SelectedMethodics.Where(o => !OrderedMethodicIds.Contains(o.Id))
-                .Select(o => new SampleOrder { Sample = Entity, Methodic = o }).ToList();
+            // All its orders: a list of unsaved samples replaces the sample's orders with these.
+            Sample.SampleOrders = existingOrders.Concat(SelectedMethodics.Where(o => !OrderedMethodicIds.Contains(o.Id))
+                .Select(o => new SampleOrder { Sample = Entity, Methodic = o })).ToList();
 
             if (SampleSaved != null)
                 SampleSaved(Sample);
