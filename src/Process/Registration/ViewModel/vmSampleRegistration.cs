@@ -144,9 +144,12 @@ namespace Rotor.Process.Registration.ViewModel
 
             if (SampleSaved != null)
                 SampleSaved(Sample);
-            // A handler that stored the sample gave it its id: the other screens learn of the new sample.
+            // A handler that stored the sample gave it its id: the open lists read it and select it.
             if (IsNewSample && !Entity.IsNew() && App.EventsManager != null)
+            {
+                App.EventsManager.RefreshSamples(this);
                 App.EventsManager.SampleCreated(this, Entity);
+            }
             CloseCommand.Execute(null);
         }
 
