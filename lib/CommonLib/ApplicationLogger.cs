@@ -40,19 +40,9 @@ namespace CommonLib
             current.Write(level, text);
         }
 
-        public static void Debug(string message)
-        {
-            Write(LogLevel.Debug, message, null);
-        }
-
         public static void Debug(string format, params object[] args)
         {
             Write(LogLevel.Debug, format, args);
-        }
-
-        public static void Log(string message)
-        {
-            Write(LogLevel.Information, message, null);
         }
 
         public static void Log(string format, params object[] args)
