@@ -183,11 +183,12 @@ namespace Rotor.Tests
         {
         }
 
+        private static readonly ApplicationSettingsBase s = (ApplicationSettingsBase)typeof(LisDataExchangeDriver).Assembly
+            .GetType("Rotor.Properties.Settings", true).GetProperty("Default").GetValue(null);
+
         // StandBy with the settings at the peer; in import mode the driver first asks for all pending orders.
         private string StandBy()
         {
-            var s = (ApplicationSettingsBase)typeof(LisDataExchangeDriver).Assembly.GetType("Rotor.Properties.Settings", true)
-                .GetProperty("Default").GetValue(null);
             s["IsLisDataExchangeActivated"] = true;
             s["AstmPhysicalLayer"] = (int)E_AstmPhysicalLayer.TcpIp;
             s["AstmTcpIpMode"] = (int)E_TcpIpMode.Client;
@@ -229,6 +230,32 @@ namespace Rotor.Tests
             string reply = peer.Receive();
             Assert.StartsWith("H|\\^&|||ROTOR|||||LIS|", reply);
             Assert.EndsWith("\rL|1|I\r", reply);
+        }
+
+        // The order is deleted first (as the samples list does), then reported as cancelled (its result has no values).
+        [Fact]
+        public void DeletedOrder_ReachesTheLisAsCancelled()
+        {
+            string unique = Guid.NewGuid().ToString("N").Substring(0, 8);
+            var methodic = new Methodic { Name = "M " + unique, ShortName = "M", Code = "M" + unique };
+            methodic.Save();
+            var sample = new Sample { Prefix = "", Number = "D" + unique, Suffix = "", SamplingDate = new DateTime(2024, 3, 1) };
+            sample.Save();
+            var order = new SampleOrder { IdSample = sample.Id, IdMethodic = methodic.Id, Status = (int)OrderStatus.Processed, CreatedOn = new DateTime(2024, 3, 1, 10, 20, 30) };
+            order.Save();
+            new SampleResult { IdOrder = order.Id, ResultStatus = (int)ResultStatus.Successful }.Save();
+            StandBy();
+            s["SpecialSystemMode"] = SpecialSystemMode.SendToLisDeletedOrders;
+            try
+            {
+                order.Delete();
+                LisDataExchangeDriver.SendRejectedOrderToLis(order);
+                Assert.Contains("\rO|1|D" + unique + "||^^^M" + unique + "||20240301102030|20240301||||||||||||||||||P\\X\\I\r", peer.Receive());
+            }
+            finally
+            {
+                s["SpecialSystemMode"] = SpecialSystemMode.Usual;
+            }
         }
 
         [Fact]
