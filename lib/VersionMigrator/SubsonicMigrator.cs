@@ -43,11 +43,7 @@ namespace VersionMigrator
 
         public void Migrate(ROTOR_DB_dboDB db)
         {
-            Migrate(db.Provider);
-        }
-
-        private void Migrate(IDataProvider provider)
-        {
+            IDataProvider provider = db.Provider;
             string versionTable = TableFactory.FromType(typeof(TVersion), provider).Name;
             // The given SQL sets user variables (@SQLStatement in sp_DropIndex), so they must reach
             // the server instead of being taken for parameters.
@@ -99,7 +95,10 @@ namespace VersionMigrator
         private void Apply(MySqlConnection connection, IDataProvider provider, Update update)
         {
             string name = update.GetType().Name;
-            Info("Update " + name);
+            if (log != null)
+            {
+                log.Information("Update " + name);
+            }
             try
             {
                 foreach (string command in update.GetDBCommands4Update() ?? Enumerable.Empty<string>())
@@ -230,23 +229,11 @@ namespace VersionMigrator
             switch (column.DataType)
             {
                 case DbType.Int64: return "BIGINT(20)";
-                case DbType.UInt64: return "BIGINT(20) UNSIGNED";
                 case DbType.Int32: return "INT(11)";
-                case DbType.UInt32: return "INT(11) UNSIGNED";
                 case DbType.Int16: return "SMALLINT(6)";
-                case DbType.UInt16: return "SMALLINT(6) UNSIGNED";
-                case DbType.Byte: return "TINYINT(3) UNSIGNED";
-                case DbType.SByte: return "TINYINT(4)";
                 case DbType.Boolean: return "TINYINT(1)";
-                case DbType.Decimal:
-                case DbType.Currency: return "DECIMAL(20,6)";
                 case DbType.Double: return "DOUBLE";
-                case DbType.Single: return "FLOAT";
-                case DbType.Date:
-                case DbType.DateTime:
-                case DbType.DateTime2: return "DATETIME";
-                case DbType.Guid: return "CHAR(36)";
-                case DbType.Binary: return "LONGBLOB";
+                case DbType.DateTime: return "DATETIME";
                 default: return column.MaxLength > 0 ? "VARCHAR(" + column.MaxLength + ")" : "LONGTEXT";
             }
         }
@@ -254,31 +241,11 @@ namespace VersionMigrator
         // DDL takes no parameters: the default value is written as an escaped literal.
         private static string Literal(object value)
         {
-            if (value is bool)
+            if (value is string)
             {
-                return (bool)value ? "1" : "0";
-            }
-            if (value is Enum)
-            {
-                return Convert.ToInt64(value, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
-            }
-            if (value is DateTime)
-            {
-                return "'" + ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
-            }
-            if (value is string || value is Guid || value is char)
-            {
-                return "'" + MySqlHelper.EscapeString(value.ToString()) + "'";
+                return "'" + MySqlHelper.EscapeString((string)value) + "'";
             }
             return Convert.ToString(value, CultureInfo.InvariantCulture);
-        }
-
-        private void Info(string message)
-        {
-            if (log != null)
-            {
-                log.Information(message);
-            }
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Rotor.Helpers
     /// </summary>
     public static class DeviceTaskExportImport
     {
-        public const string FileExtension = "rtsk";
+        private const string FileExtension = "rtsk";
         private const string TasksEntry = "DeviceTasks.xml";
 
         public class ExportedTasks
@@ -116,7 +116,7 @@ namespace Rotor.Helpers
                     }
                 }
                 int burned;
-                int imported = ReadTasks(dialog.FileName, password, Shugar.YesNoConfirm, out burned);
+                int imported = ReadTasks(dialog.FileName, password, out burned);
                 Shugar.ShowInfoMessage(string.Join(System.Environment.NewLine, DeviceTaskExportImportRes.ImportCompleteMessage,
                     string.Format(DeviceTaskExportImportRes.ImportedNewTasks, imported),
                     string.Format(DeviceTaskExportImportRes.ImportedBurnedTasks, burned)));
@@ -128,7 +128,7 @@ namespace Rotor.Helpers
             App.EventsManager.RefreshTaskList();
         }
 
-        public static void WriteTasks(string fileName, IEnumerable<DeviceTask> tasks, bool withTechData, string password)
+        private static void WriteTasks(string fileName, IEnumerable<DeviceTask> tasks, bool withTechData, string password)
         {
             var taskList = tasks.ToList();
             var data = new ExportedTasks { DBVersion = CurrentDBVersion(), Tasks = taskList.Select(ToExported).ToList() };
@@ -160,9 +160,9 @@ namespace Rotor.Helpers
         /// <summary>
         /// Stores the tasks of the file that are not there yet (burned: already imported) and returns how many were
         /// new. A task whose device model or methodic is unknown stops the import; differences in the database or
-        /// methodic versions go on only when confirm agrees.
+        /// methodic versions go on only when the user agrees.
         /// </summary>
-        public static int ReadTasks(string fileName, string password, Func<string, bool> confirm, out int burned)
+        private static int ReadTasks(string fileName, string password, out int burned)
         {
             burned = 0;
             int imported = 0;
@@ -176,7 +176,7 @@ namespace Rotor.Helpers
                 using (var stream = zip.GetInputStream(entry))
                     data = (ExportedTasks)new XmlSerializer(typeof(ExportedTasks)).Deserialize(stream);
 
-                if (data.DBVersion != CurrentDBVersion() && !confirm(DeviceTaskExportImportRes.DBVersionNotEqualConfirmMessage))
+                if (data.DBVersion != CurrentDBVersion() && !Shugar.YesNoConfirm(DeviceTaskExportImportRes.DBVersionNotEqualConfirmMessage))
                     throw new DeviceTaskImportException(DeviceTaskExportImportRes.ImportWasCanceledByUserMessage);
 
                 for (int i = 0; i < data.Tasks.Count; i++)
@@ -192,7 +192,7 @@ namespace Rotor.Helpers
                         burned++;
                         continue;
                     }
-                    CheckMethodics(t, model, confirm);
+                    CheckMethodics(t, model);
                     var task = Import(t, model);
                     ExtractTechData(zip, i, DeviceTaskManager.GetTaskFolder(task));
                     imported++;
@@ -258,11 +258,11 @@ namespace Rotor.Helpers
             };
         }
 
-        private static void CheckMethodics(ExportedTask t, DeviceModel model, Func<string, bool> confirm)
+        private static void CheckMethodics(ExportedTask t, DeviceModel model)
         {
             long idCompatibility = t.IdCompatibility;
             if (!MethodicCompatibility.Exists(o => o.Id == idCompatibility)
-                && !confirm(string.Format(DeviceTaskExportImportRes.NotHaveMethodicCompatibilityErrorMessage, model.Name)))
+                && !Shugar.YesNoConfirm(string.Format(DeviceTaskExportImportRes.NotHaveMethodicCompatibilityErrorMessage, model.Name)))
                 throw new DeviceTaskImportException(DeviceTaskExportImportRes.ImportWasCanceledByUserMessage);
             foreach (var m in t.Methodics)
             {
@@ -270,7 +270,7 @@ namespace Rotor.Helpers
                 var methodic = Methodic.SingleOrDefault(o => o.Id == id);
                 if (methodic == null)
                     throw new DeviceTaskImportException(DeviceTaskExportImportRes.NotHaveMethodicErrorMessage);
-                if (methodic.Version != m.MethodicVersion && !confirm(DeviceTaskExportImportRes.MethodicCRCNotEqualConfirmMessage))
+                if (methodic.Version != m.MethodicVersion && !Shugar.YesNoConfirm(DeviceTaskExportImportRes.MethodicCRCNotEqualConfirmMessage))
                     throw new DeviceTaskImportException(DeviceTaskExportImportRes.ImportWasCanceledByUserMessage);
             }
         }

@@ -253,22 +253,12 @@ namespace SubSonic.Query
             return new Constraint(this, "AND", false, column.QualifiedName);
         }
 
-        public Constraint Or(string column)
-        {
-            return new Constraint(this, "OR", false, column);
-        }
-
         public Constraint Or(IColumn column)
         {
             return new Constraint(this, "OR", false, column.QualifiedName);
         }
 
         // "AND (" ... closed by CloseExpression().
-        public Constraint AndExpression(string column)
-        {
-            return new Constraint(this, "AND", true, column);
-        }
-
         public Constraint AndExpression(IColumn column)
         {
             return new Constraint(this, "AND", true, column.QualifiedName);
@@ -331,14 +321,9 @@ namespace SubSonic.Query
             return cmd;
         }
 
-        public string BuildSqlStatement()
-        {
-            return GetCommand().CommandSql;
-        }
-
         public override string ToString()
         {
-            return BuildSqlStatement();
+            return GetCommand().CommandSql;
         }
 
         public int Execute()

@@ -45,9 +45,6 @@ namespace SubSonic.Schema
 
     public class DatabaseTable : ITable
     {
-        private string schemaName;
-        private IColumn primaryKey;
-
         public DatabaseTable(string name, IDataProvider provider)
         {
             Name = name;
@@ -57,11 +54,10 @@ namespace SubSonic.Schema
 
         public string Name { get; set; }
 
-        // The database of the provider's connection string unless set.
+        // The database of the provider's connection string.
         public string SchemaName
         {
-            get { return schemaName ?? (Provider != null ? Provider.DatabaseName : null); }
-            set { schemaName = value; }
+            get { return Provider != null ? Provider.DatabaseName : null; }
         }
 
         public string QualifiedName
@@ -73,8 +69,7 @@ namespace SubSonic.Schema
 
         public IColumn PrimaryKey
         {
-            get { return primaryKey ?? Columns.FirstOrDefault(c => c.IsPrimaryKey); }
-            set { primaryKey = value; }
+            get { return Columns.FirstOrDefault(c => c.IsPrimaryKey); }
         }
 
         public IDataProvider Provider { get; set; }
@@ -92,8 +87,6 @@ namespace SubSonic.Schema
 
     public class DatabaseColumn : IColumn
     {
-        private string qualifiedName;
-
         public DatabaseColumn(string name, ITable table)
         {
             Name = name;
@@ -102,11 +95,9 @@ namespace SubSonic.Schema
 
         public string Name { get; set; }
 
-        // `Table`.`Column` unless set.
         public string QualifiedName
         {
-            get { return qualifiedName ?? (Table == null ? "`" + Name + "`" : Table.QualifiedName + ".`" + Name + "`"); }
-            set { qualifiedName = value; }
+            get { return Table == null ? "`" + Name + "`" : Table.QualifiedName + ".`" + Name + "`"; }
         }
 
         public DbType DataType { get; set; }
@@ -228,8 +219,7 @@ namespace SubSonic.Schema
 
         public static bool IsIntegral(Type t)
         {
-            return t == typeof(long) || t == typeof(int) || t == typeof(short) || t == typeof(ulong) || t == typeof(uint)
-                || t == typeof(ushort) || t == typeof(byte) || t == typeof(sbyte);
+            return t == typeof(long) || t == typeof(int) || t == typeof(short);
         }
 
         public static DbType DbTypeOf(Type t)
@@ -237,20 +227,11 @@ namespace SubSonic.Schema
             if (t.IsEnum) return DbType.Int32;
             if (t == typeof(string)) return DbType.String;
             if (t == typeof(bool)) return DbType.Boolean;
-            if (t == typeof(byte)) return DbType.Byte;
-            if (t == typeof(sbyte)) return DbType.SByte;
             if (t == typeof(short)) return DbType.Int16;
-            if (t == typeof(ushort)) return DbType.UInt16;
             if (t == typeof(int)) return DbType.Int32;
-            if (t == typeof(uint)) return DbType.UInt32;
             if (t == typeof(long)) return DbType.Int64;
-            if (t == typeof(ulong)) return DbType.UInt64;
-            if (t == typeof(float)) return DbType.Single;
             if (t == typeof(double)) return DbType.Double;
-            if (t == typeof(decimal)) return DbType.Decimal;
             if (t == typeof(DateTime)) return DbType.DateTime;
-            if (t == typeof(Guid)) return DbType.Guid;
-            if (t == typeof(byte[])) return DbType.Binary;
             return DbType.Object;
         }
     }

@@ -8,10 +8,6 @@ namespace Utilities.MVVM
     {
         private string displayName;
 
-        protected ViewModelBase()
-        {
-        }
-
         public virtual string DisplayName
         {
             get { return displayName; }

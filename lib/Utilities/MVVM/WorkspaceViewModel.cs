@@ -17,10 +17,6 @@ namespace Utilities.MVVM
     {
         private ICommand closeCommand;
 
-        protected WorkspaceViewModel()
-        {
-        }
-
         public ICommand CloseCommand
         {
             get { return closeCommand ?? (closeCommand = new ObjectRelayCommand(o => OnRequestClose())); }

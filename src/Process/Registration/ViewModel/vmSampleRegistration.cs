@@ -36,7 +36,7 @@ namespace Rotor.Process.Registration.ViewModel
             PatientAdditionalInfo = patient == null ? "" : patient.AdditionalInfo;
             PatientExternalId = patient == null ? "" : patient.ExternalId;
 
-            Methodics = Methodic.Find(o => o.Status == 1 || o.Status == 2).OrderBy(o => o.ShortName).ToList();
+            Methodics = Rotor.View.OrderableMethodics.Items;
             // The orders the sample has: in a list of unsaved samples its Orders, else the stored ones.
             existingOrders = (sample.OrdersInitiated
                 ? sample.Orders.Select(o => new SampleOrder { Id = o.Id, IdSample = o.SampleId, IdMethodic = o.MethodicId, IdTaskMethodic = o.IdTaskMethodic < 0 ? (long?)null : o.IdTaskMethodic, Status = (int)o.OrderStatus })
