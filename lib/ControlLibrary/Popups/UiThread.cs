@@ -6,7 +6,7 @@ using System.Windows;
 namespace ControlLibrary.Popups
 {
     // Popups are called from worker threads and before any Application exists; this finds a thread that can show them.
-    internal static class UiThread
+    public static class UiThread
     {
         public static T Invoke<T>(Func<T> func)
         {

@@ -37,7 +37,7 @@ namespace DeviceHighDriverLib.CommonControls.GraphResults
                 Width = 640,
                 Height = 560,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
-                Owner = DialogOwner.Find(),
+                Owner = ControlLibrary.Popups.UiThread.FindOwner(null),
                 Content = new ScrollViewer { Content = panel }
             }.ShowDialog();
         }
