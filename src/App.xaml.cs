@@ -190,6 +190,7 @@ namespace Rotor
                     login.LoginSucceed += (newCS, pass1) =>
                     {
                         connString = newCS;
+                        pass = pass1;
 						Settings.Default.data = device.ExecuteFunction(KeysManager.userDATA.a002,System.Text.Encoding.UTF8.GetBytes(pass1));
 						Settings.Default.Save();
                     };

@@ -70,7 +70,7 @@ namespace ControlLibrary.RibbonControls.SourceRibbon
                 ControlSizeDefinition = new RibbonControlSizeDefinition
                 {
                     ImageSize = item.ItemType == MenuItemType.LargeMenuItem ? RibbonImageSize.Large : RibbonImageSize.Small,
-                    IsLabelVisible = item.ItemType != MenuItemType.SmallMenuItem
+                    IsLabelVisible = true
                 }
             };
             var menuItem = item as UserMenuItem;

@@ -47,6 +47,8 @@ namespace Rotor.Process.Admin.ViewModel
 
         private int printTemplateStyle = 0;
         private volatile bool isWaiting;
+        // Entries of the last prepared import that were not loaded (no import password); not recorded as loaded.
+        private readonly HashSet<string> skippedEntries = new HashSet<string>();
 
         static vmMethodicList()
         {
@@ -366,6 +368,7 @@ namespace Rotor.Process.Admin.ViewModel
             try
             {
                 ProgressBarDialog.Show();
+                skippedEntries.Clear();
 
                 using (FileStream outputArchive = new FileStream(methodicsFile, FileMode.Open, FileAccess.Read))
                 {
@@ -409,6 +412,7 @@ namespace Rotor.Process.Admin.ViewModel
                                     !string.IsNullOrEmpty(newMethodic.Key) 
                                         && ImportPassword.Find(o => o.DeployPassword == newMethodic.Key).FirstOrDefault() == null)
                                 {
+                                    skippedEntries.Add(entry.Name);
                                     continue;
                                 }
                                 // The zip CRC of the methodic entry serves as its version. It is
@@ -450,6 +454,7 @@ namespace Rotor.Process.Admin.ViewModel
                                         !string.IsNullOrEmpty(newMethodic.Key)
                                             && ImportPassword.Find(o => o.DeployPassword == newMethodic.Key).FirstOrDefault() == null)
                                     {
+                                        skippedEntries.Add("Methodics");
                                         continue;
                                     }
                                     newMethodic.Version = entry.Crc;
@@ -1041,7 +1046,7 @@ namespace Rotor.Process.Admin.ViewModel
                     {
                         if (entriesToLoad.ContainsKey(entry.Name))
                         {
-                            entry.Crc = entriesToLoad[entry.Name];
+                            entry.Crc = skippedEntries.Contains(entry.Name) ? 0 : entriesToLoad[entry.Name];
                         }
                     }
 
@@ -1232,7 +1237,7 @@ namespace Rotor.Process.Admin.ViewModel
                     {
                         if (entriesToLoad.ContainsKey(entry.Name))
                         {
-                            entry.Crc = entriesToLoad[entry.Name];
+                            entry.Crc = skippedEntries.Contains(entry.Name) ? 0 : entriesToLoad[entry.Name];
                         }
                     }
                     File.Delete(file);

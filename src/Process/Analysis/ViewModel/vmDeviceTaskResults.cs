@@ -241,10 +241,13 @@ namespace Rotor.Process.Analysis.ViewModel
                 var samples = new HashSet<long>(repeated.Select(o => o.IdSample));
                 foreach (var p in dtm.DeviceTaskMethodicPositions.Where(o => wholeRun || o.IdSample == null || samples.Contains(o.IdSample.Value)).ToList())
                 {
+                    var repeat = p.ReagentRepeat == null ? null : new ReagentRepeat { IdReagent = p.ReagentRepeat.IdReagent };
+                    if (repeat != null)
+                        repeat.Save();
                     new DeviceTaskMethodicPosition
                     {
                         IdTaskMethodic = newDtm.Id, PositionNum = p.PositionNum, PositionOrder = p.PositionOrder, IdSample = p.IdSample,
-                        IdReagentRepeat = p.IdReagentRepeat, IdReactionMix = p.IdReactionMix, Color = p.Color, RowIndex = p.RowIndex, ColumnIndex = p.ColumnIndex
+                        IdReagentRepeat = repeat == null ? (long?)null : repeat.Id, IdReactionMix = p.IdReactionMix, Color = p.Color, RowIndex = p.RowIndex, ColumnIndex = p.ColumnIndex
                     }.Save();
                 }
                 foreach (var r in repeated)
