@@ -72,6 +72,24 @@ namespace Rotor.Tests
         }
 
         [Fact]
+        public void RowWithoutRegistrationDateIsASampleRegisteredNow()
+        {
+            var glu = NewMethodic("G" + tag);
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, "header\r\nP;8" + tag + ";S;;;;" + biomaterial.Name + ";;;" + glu.Code + "#;;\r\n", Encoding.Default);
+                var read = SamplesImport<Sample_Patient>.ReadNewSamplesEx(file).Single();
+
+                Assert.Equal(DateTime.Today, read.CreatedOn.Date);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void UnknownMethodicCodeStopsTheImport()
         {
             string file = Path.GetTempFileName();

@@ -61,8 +61,8 @@ namespace Rotor.Process.Registration
 			DateTime date;
 			if (DateTime.TryParse(field(schema.SamplingDateIndx), out date))
 				sample.SamplingDate = date;
-			if (DateTime.TryParse(field(schema.SampeRegDateIndx), out date))
-				sample.CreatedOn = date;
+			// A row without a registration date is a sample registered now.
+			sample.CreatedOn = DateTime.TryParse(field(schema.SampeRegDateIndx), out date) ? date : DateTime.Now;
 
 			foreach (string code in field(schema.MethodicsIndx).Split(new[] { '#' }, StringSplitOptions.RemoveEmptyEntries))
 			{

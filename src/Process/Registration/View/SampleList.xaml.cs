@@ -267,5 +267,10 @@ namespace Rotor.Process.Registration.View
         {
             ((ViewModel.ISampleListViewModel)DataContext).EditPatient((Patient)e.Parameter);
         }
+
+        private void EditPatient_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = e.Parameter != null;
+        }
     }
 }
