@@ -81,6 +81,38 @@ namespace DeviceDriver
             return new StandInTaskRegistration(this, task, device);
         }
 
+        // The analysis of a new task: the methodic with its serie, a position for each sample with an open order of the
+        // methodic (within the settings given to DeviceTaskManager), the order linked to it, then the methodic's
+        // controls (reagents of a type other than 0, a sample), each with a reagent repeat of its own; the optional ones
+        // (RequireConstraint 2) only when the methodic's positions are to be filled.
+        public static void AddAnalysis(DeviceTask task, Methodic methodic, ReagentSerie serie)
+        {
+            var analysis = new DeviceTaskMethodic { IdTask = task.Id, IdMethodic = methodic.Id, IdSerie = serie.Id };
+            analysis.Save();
+            var mix = methodic.ReactionMixes.FirstOrDefault();
+            long? idMix = mix == null ? (long?)null : mix.Id;
+            long idMethodic = methodic.Id;
+            DateTime from = DateTime.Today.AddDays(-DeviceTaskManager.OldSamplesIgnoreLastDays);
+            int position = 0;
+            foreach (var order in SampleOrder.Find(o => o.IdMethodic == idMethodic && o.IdTaskMethodic == null).OrderBy(o => o.Id))
+            {
+                var sample = order.Sample;
+                if (sample.CreatedOn < from || DeviceTaskManager.FilterDataByUser && sample.CreatedBy != DataAccess.Environment.UserInfo)
+                    continue;
+                position++;
+                new DeviceTaskMethodicPosition { IdTaskMethodic = analysis.Id, PositionNum = position, PositionOrder = position, IdSample = sample.Id, IdReactionMix = idMix }.Save();
+                order.IdTaskMethodic = analysis.Id;
+                order.Save();
+            }
+            foreach (var reagent in methodic.Reagents.Where(o => o.Type != 0 && (DeviceTaskManager.NeedToFillMethodicPositions || o.RequireConstraint != 2)).OrderBy(o => o.ReagentsOrder))
+            {
+                var repeat = new ReagentRepeat { IdReagent = reagent.Id };
+                repeat.Save();
+                position++;
+                new DeviceTaskMethodicPosition { IdTaskMethodic = analysis.Id, PositionNum = position, PositionOrder = position, IdReagentRepeat = repeat.Id, IdReactionMix = idMix }.Save();
+            }
+        }
+
         public string GetPositionName(DeviceTaskMethodicPosition position)
         {
             return position.PositionNum.ToString();

@@ -101,5 +101,45 @@ namespace Rotor.Tests
             Assert.True(DeviceTaskMethodicPosition.Exists(o => o.IdTaskMethodic == oa));
             Assert.True(SampleResult.Exists(o => o.Id == or));
         }
+
+        [Fact]
+        public void A_task_of_the_stand_in_holds_its_sample_and_control_runs_and_is_saved_complete()
+        {
+            string name = "run-" + Guid.NewGuid().ToString("N");
+            DeviceTaskManager.ResultsPath = Path.Combine(Path.GetTempPath(), name);
+            DeviceTaskManager.OldSamplesIgnoreLastDays = 1;
+            IDataProvider provider = new ROTOR_DB_dboDB().Provider;
+            DeviceTask task;
+            SampleOrder order;
+            ReagentSerie serie;
+            Methodic methodic;
+            // The methodic points at a group, model and compatibility that this test does not create.
+            using (var scope = new SharedDbConnectionScope(provider))
+            {
+                new CodingHorror(provider, "SET FOREIGN_KEY_CHECKS = 0").Execute();
+                methodic = Saved(new Methodic { Name = name, ShortName = name, Code = name, Status = 1 });
+                serie = Saved(new ReagentSerie { IdMethodic = methodic.Id, Serie = name, ExpirationOn = DateTime.Today.AddDays(30) });
+                Saved(new Reagent { IdMethodic = methodic.Id, Name = "K+", Type = 1, RequireConstraint = 1 });
+                var sample = Saved(new Sample { Prefix = "", Number = name.Substring(0, 12), Suffix = "", IdBiomaterial = Saved(new Biomaterial { Name = name, Designation = "B" }).Id, SamplingDate = DateTime.Today });
+                order = Saved(new SampleOrder { IdSample = sample.Id, IdMethodic = methodic.Id });
+                task = Task(name);
+                new CodingHorror(provider, "SET FOREIGN_KEY_CHECKS = 1").Execute();
+            }
+            var model = new DeviceDriver.StandInDeviceModel();
+            model.Initialize(null);
+
+            DeviceDriver.StandInDeviceModel.AddAnalysis(task, methodic, serie);
+            Assert.True(model.RunTask(task));
+
+            var analysis = DeviceTaskMethodic.Find(o => o.IdTask == task.Id).Single();
+            var positions = analysis.DeviceTaskMethodicPositions.ToList();
+            Assert.Equal(new long?[] { order.IdSample, null }, positions.Select(o => o.IdSample));
+            Assert.NotNull(positions[1].IdReagentRepeat);
+            long orderId = order.Id, taskId = task.Id;
+            Assert.Equal(analysis.Id, SampleOrder.SingleOrDefault(o => o.Id == orderId).IdTaskMethodic);
+            // The done tasks list shows the tasks of any status but 0 and 3; the authorized results list reads status 2.
+            Assert.Equal(2, DeviceTask.SingleOrDefault(o => o.Id == taskId).Status);
+            Directory.Delete(DeviceTaskManager.ResultsPath, true);
+        }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using DataAccess.Entities;
+using DataAccess.Enums;
 
 namespace DeviceHighDriverLib.Helpers
 {
@@ -20,7 +21,7 @@ namespace DeviceHighDriverLib.Helpers
         private const string UserProcSettingsFileName = "UserProcSettings.xml";
 
         public static bool SimplifiedSamplesInputMode { get; set; }
-        // Samples older than this many days are not offered for new tasks (0: all).
+        // Samples registered before this many days ago are not offered for new tasks.
         public static uint OldSamplesIgnoreLastDays { get; set; }
         public static bool FilterDataByUser { get; set; }
         public static bool NeedToFillMethodicPositions { get; set; }
@@ -84,13 +85,16 @@ namespace DeviceHighDriverLib.Helpers
                 handler();
         }
 
-        // Called by a device model when a run has ended: every analysis of the task is calculated.
+        // Called by a device model when a run has ended: every analysis of the task is calculated, then the task
+        // is saved as complete.
         public static void CompleteRun(IRotorDeviceModel model, DeviceTask task)
         {
             foreach (DeviceTaskMethodic taskMethodic in task.DeviceTaskMethodics.ToList())
             {
                 CalculateTaskMethodic(model, taskMethodic);
             }
+            task.Status = (int)DeviceTaskStatus.CompleteActual;
+            task.Save();
             var handler = RunFinishedAfterCalculate;
             if (handler != null)
                 handler(task);
