@@ -7,6 +7,7 @@ using CommonLib;
 using DataAccess.Entities;
 using DataAccess.Enums;
 using DeviceDriverLib;
+using DeviceHighDriverLib.CommonControls.GraphResults;
 using DeviceHighDriverLib.Helpers;
 using DeviceHighDriverLib.TaskRegistration;
 using Utilities.MVVM;
@@ -109,6 +110,12 @@ namespace DeviceDriver
             taskMethodic.ErrorMessage = string.Format("Позиции не измерены ({0}): данных прибора нет.", positions);
             taskMethodic.Save();
             Write(string.Format("task methodic {0}: {1} positions not measured, folder {2}", taskMethodic.Id, positions, Path.GetFullPath(taskMethodicFolder)));
+        }
+
+        // The stand-in measures nothing, so no analysis has curves.
+        public IList<FluorescenseCurve> GetCurves(DeviceTaskMethodic taskMethodic, string taskMethodicFolder)
+        {
+            return new List<FluorescenseCurve>();
         }
 
         // The stand-in has no calculation settings to edit.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CommonLib;
 using DataAccess.Entities;
 using DeviceDriverLib;
+using DeviceHighDriverLib.CommonControls.GraphResults;
 using DeviceHighDriverLib.TaskRegistration;
 using Utilities.MVVM;
 
@@ -44,6 +45,10 @@ namespace DeviceHighDriverLib.Helpers
         // Computes the results of one analysis from the run data in its folder (see
         // DeviceTaskManager) and writes them to the database.
         void Calculate(DeviceTaskMethodic taskMethodic, string taskMethodicFolder);
+
+        // The amplification curves of one analysis, read from the run data in its folder; each curve
+        // carries the PositionNum of its DeviceTaskMethodicPosition.
+        IList<FluorescenseCurve> GetCurves(DeviceTaskMethodic taskMethodic, string taskMethodicFolder);
 
         // The editor of one channel's calculation settings, or null when the model has none.
         ICalculationSettings CreateSettingsViewModel();

@@ -111,6 +111,16 @@ namespace Rotor.Process.Analysis.View
         }
 
         /// <summary>
+        /// The graph window may change the estimates of the curves, so the rows are drawn anew after it closes.
+        /// </summary>
+        private void Result_OnMouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            DataGrid grid = VisualHelper.GetVisualParent<DataGrid>((DataGridRow)sender);
+            ((IRunResultsViewModel)this.DataContext).ShowSampleGraphResults((SampleResult_ByTask)((DataGridRow)sender).Item);
+            grid.Items.Refresh();
+        }
+
+        /// <summary>
         /// Casts to the concrete vmDeviceTaskResults rather than the interface, so this command
         /// needs that exact view model type.
         /// </summary>

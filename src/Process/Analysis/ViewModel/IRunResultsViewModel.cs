@@ -45,6 +45,7 @@ namespace Rotor.Process.Analysis.ViewModel
         
         bool CanExecuteViewOldResults();
         void ViewOldResults();
+        void ShowSampleGraphResults(SampleResult_ByTask result);
         void ExportDetailsToExcel(DeviceTaskMethodic detailedResult);
 
         bool CanRepeatAnalyze4All();

@@ -9,7 +9,7 @@ namespace Rotor.Process.Analysis.ViewModel
 {
     /// <summary>
     /// One analysis (task methodic) of a done device task: its result list and its detailed results, read from the
-    /// database, and its recalculation on the device model.
+    /// database, its curves, read by the device model, and its recalculation on the device model.
     /// </summary>
     public class RunData : ViewModelBase
     {
@@ -30,7 +30,8 @@ namespace Rotor.Process.Analysis.ViewModel
             DisplayName = taskMethodic.Methodic.ShortName;
             Results = new RunResults(taskMethodic.Methodic.ShortName, this);
             Details = new DetailedResult(taskMethodic);
-            Contents = new List<object> { Results, Details };
+            Graphs = new GraphResult();
+            Contents = new List<object> { Results, Details, Graphs };
             Load();
         }
 
@@ -39,6 +40,8 @@ namespace Rotor.Process.Analysis.ViewModel
         public RunResults Results { get; private set; }
 
         public DetailedResult Details { get; private set; }
+
+        public GraphResult Graphs { get; private set; }
 
         /// <summary>The tabs of the analysis, each shown by its own template.</summary>
         public IList<object> Contents { get; private set; }
@@ -49,14 +52,18 @@ namespace Rotor.Process.Analysis.ViewModel
         }
 
         /// <summary>
-        /// Reads the results of the analysis. The amplification curves are not kept in the database, so each result
-        /// starts with an empty curve list and the certain estimation mark.
+        /// Reads the results of the analysis and the amplification curves its device model finds in the analysis folder
+        /// (none without a device model). Each result gets the curves of its sample's positions and the estimation
+        /// mark they give.
         /// </summary>
         public void Load()
         {
             long id = TaskMethodic.Id;
+            IList<FluorescenseCurve> curves = deviceModel != null ? deviceModel.GetCurves(TaskMethodic, DeviceTaskManager.GetTaskMethodicFolder(TaskMethodic)) : new List<FluorescenseCurve>();
+            var positions = TaskMethodic.DeviceTaskMethodicPositions.ToList();
             Results.ResultList = SampleResult_ByTask.Find(o => o.IdTaskMethodic == id).OrderBy(o => o.Id).ToList();
-            Results.ResultDataDictionary = Results.ResultList.ToDictionary(o => o.Id, o => new List<FluorescenseCurve>());
+            Results.ResultDataDictionary = Results.ResultList.ToDictionary(o => o.Id,
+                o => curves.Where(c => positions.Any(p => p.IdSample == o.IdSample && p.PositionNum == c.PositionNum)).ToList());
             foreach (var result in Results.ResultList)
             {
                 new SampleResultEstimationMark(result).AddCurves(Results.ResultDataDictionary[result.Id]);
@@ -64,6 +71,7 @@ namespace Rotor.Process.Analysis.ViewModel
             Results.SelectedResults.Clear();
             Results.OnResultListPropertyChanged();
             Details.Load();
+            Graphs.Load(curves);
         }
 
         public bool CanRecalculate()
@@ -99,6 +107,27 @@ namespace Rotor.Process.Analysis.ViewModel
         {
             Values = TaskMethodic.ResultFunctionParameterValues.ToList();
             OnPropertyChanged("Values");
+        }
+    }
+
+    /// <summary>
+    /// The amplification curves of an analysis, one entry for each position that has curves.
+    /// </summary>
+    public class GraphResult : ViewModelBase
+    {
+        public GraphResult()
+        {
+            DisplayName = "Графики";
+        }
+
+        public IList<PositionGraphResults> Positions { get; private set; }
+
+        public void Load(IEnumerable<FluorescenseCurve> curves)
+        {
+            Positions = curves.GroupBy(o => o.PositionNum)
+                .Select(g => new PositionGraphResults { PositionName = g.First().PositionName, SampleName = g.First().DisplayName, Results = g.ToList() })
+                .ToList();
+            OnPropertyChanged("Positions");
         }
     }
 }

@@ -271,6 +271,12 @@ namespace Rotor.Process.Analysis.ViewModel
             Selected.ViewOldResults();
         }
 
+        public void ShowSampleGraphResults(SampleResult_ByTask result)
+        {
+            Selected.SelectedResut = result;
+            Selected.ShowSampleGraphResults();
+        }
+
         /// <summary>
         /// Writes the detailed results of the analysis to a CSV file the user names.
         /// </summary>
