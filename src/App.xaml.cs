@@ -962,6 +962,7 @@ namespace Rotor
                             });
                     ftpData = InternalDataExchangeHelper.GetFtpData(ftp.Port, ftpUser, password);
                     ftpDirectory = UserData.Get().GetUserStartingDirectory(ftpUser);
+                    ASTM.LisDataExchangeDriver.SendRotorInfoToLis(RotorExternalDataExchange.AstmRotorInfoCodes.FTP_DATA, ftpData);
                 }
                 new Thread(
                     delegate(object o)

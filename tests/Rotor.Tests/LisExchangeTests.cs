@@ -258,15 +258,18 @@ namespace Rotor.Tests
             }
         }
 
-        [Fact]
-        public void SampleResults_ReachTheLisAsHPORL()
+        // A patient imported from the LIS may have no name: it is sent with an empty one.
+        [Theory]
+        [InlineData("Petrov Petr Petrovich", "Petrov^Petr^Petrovich")]
+        [InlineData(null, "^^")]
+        public void SampleResults_ReachTheLisAsHPORL(string info, string name)
         {
             string unique = Guid.NewGuid().ToString("N").Substring(0, 8);
             var methodic = new Methodic { Name = "M " + unique, ShortName = "M", Code = "M" + unique };
             methodic.Save();
             var test = new Test { IdMethodic = methodic.Id, Name = "T", Designation = "T", Code = "T1", Type = (int)E_ValueType.Numeric, Unit = "copies/ml" };
             test.Save();
-            var patient = new Patient { Info = "Petrov Petr Petrovich", Sex = (int)Sex.Male, Birthday = new DateTime(1980, 5, 17), LisId = "L" + unique };
+            var patient = new Patient { Info = info, Sex = (int)Sex.Male, Birthday = new DateTime(1980, 5, 17), LisId = "L" + unique };
             patient.Save();
             var sample = new Sample { Prefix = "", Number = "N" + unique, Suffix = "", IdPatient = patient.Id, SamplingDate = new DateTime(2024, 3, 1), SenderInfo = "Dept 3", SenderOrganization = "Clinic 1" };
             sample.Save();
@@ -282,7 +285,7 @@ namespace Rotor.Tests
             var lines = peer.Receive().Split('\r');
             Assert.Equal(new[]
             {
-                "P|1|L" + unique + "|" + patient.Id + "||Petrov^Petr^Petrovich||19800517|M",
+                "P|1|L" + unique + "|" + patient.Id + "||" + name + "||19800517|M",
                 "O|1|N" + unique + "||^^^M" + unique + "||20240301102030|20240301|||Dept 3||||Clinic 1||||UF|||||||P",
                 "R|1|^^^M" + unique + "^T1|1500|copies/ml||||F",
                 "L|1|N",

@@ -283,7 +283,7 @@ namespace DataAccess.Entities
     [SubSonicTableNameOverride("Patients")]
     public class Patient : EntityBase<Patient>
     {
-        [SubSonicStringLength(1024), SubSonicNullString, SubSonicDefaultSetting("")]
+        [SubSonicStringLength(1024), SubSonicDefaultSetting("")]
         public string Info { get; set; }
         [SubSonicStringLength(1024), SubSonicNullString, SubSonicDefaultSetting("")]
         public string AdditionalInfo { get; set; }

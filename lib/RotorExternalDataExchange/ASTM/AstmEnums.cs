@@ -13,6 +13,7 @@ namespace RotorExternalDataExchange
     // Codes of the information messages Rotor sends to the LIS (M|1|RI|<code>|<content>).
     public enum AstmRotorInfoCodes
     {
-        ROTOR_IS_BUSY
+        ROTOR_IS_BUSY,
+        FTP_DATA
     }
 }

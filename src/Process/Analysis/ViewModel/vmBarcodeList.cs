@@ -10,7 +10,7 @@ using Utilities.MVVM;
 namespace Rotor.Process.Analysis.ViewModel
 {
     /// <summary>
-    /// Entry of the barcodes of a reagent serie with a scanner: each code is checked (characters, control sum, not
+    /// Entry of the barcodes of a reagent serie with a scanner: each code is checked (not empty, control sum, not
     /// twice) before it is listed; Enter hands the list to BarcodesEntered, which returns whether it was taken.
     /// </summary>
     public class vmBarcodeList : MultiViewWorkspace<viewBarcodeList>
@@ -49,7 +49,7 @@ namespace Rotor.Process.Analysis.ViewModel
         {
             string code = (CurrentBarcode ?? "").Trim();
             CurrentBarcode = "";
-            if (code.Length == 0 || !code.All(char.IsLetterOrDigit))
+            if (code.Length == 0)
             {
                 Shugar.ShowErrorMessage(Resources.StringError);
                 return false;
