@@ -40,9 +40,7 @@ namespace DataAccess.Enums
     /// <summary>DeviceTask.Status.</summary>
     public enum DeviceTaskStatus
     {
-        InWork = 1,
-        // The run has ended and its analyses are calculated (the authorized results list reads these tasks).
-        CompleteActual = 2
+        InWork = 1
     }
 
     public enum DeviceStatus

@@ -103,7 +103,7 @@ namespace Rotor.Tests
         }
 
         [Fact]
-        public void A_task_of_the_stand_in_holds_its_sample_and_control_runs_and_is_saved_complete()
+        public void A_task_of_the_stand_in_holds_its_sample_and_control_and_a_run_leaves_it_complete_with_results_to_check()
         {
             string name = "run-" + Guid.NewGuid().ToString("N");
             DeviceTaskManager.ResultsPath = Path.Combine(Path.GetTempPath(), name);
@@ -137,8 +137,8 @@ namespace Rotor.Tests
             Assert.NotNull(positions[1].IdReagentRepeat);
             long orderId = order.Id, taskId = task.Id;
             Assert.Equal(analysis.Id, SampleOrder.SingleOrDefault(o => o.Id == orderId).IdTaskMethodic);
-            // The done tasks list shows the tasks of any status but 0 and 3; the authorized results list reads status 2.
-            Assert.Equal(2, DeviceTask.SingleOrDefault(o => o.Id == taskId).Status);
+            // Status 1: repeat and recalculation are offered; results are checked before it becomes 2.
+            Assert.Equal(1, DeviceTask.SingleOrDefault(o => o.Id == taskId).Status);
             Directory.Delete(DeviceTaskManager.ResultsPath, true);
         }
     }

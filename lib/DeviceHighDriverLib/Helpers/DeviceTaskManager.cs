@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using DataAccess.Entities;
-using DataAccess.Enums;
 
 namespace DeviceHighDriverLib.Helpers
 {
@@ -85,16 +84,13 @@ namespace DeviceHighDriverLib.Helpers
                 handler();
         }
 
-        // Called by a device model when a run has ended: every analysis of the task is calculated, then the task
-        // is saved as complete.
+        // Called by a device model when a run has ended: every analysis of the task is calculated.
         public static void CompleteRun(IRotorDeviceModel model, DeviceTask task)
         {
             foreach (DeviceTaskMethodic taskMethodic in task.DeviceTaskMethodics.ToList())
             {
                 CalculateTaskMethodic(model, taskMethodic);
             }
-            task.Status = (int)DeviceTaskStatus.CompleteActual;
-            task.Save();
             var handler = RunFinishedAfterCalculate;
             if (handler != null)
                 handler(task);

@@ -1,8 +1,8 @@
 namespace TasksLib.Process
 {
     /// <summary>
-    /// DeviceTask.Status of a run that has ended: Complete once the device finished, CompleteActual while its results
-    /// are authorized (the state the authorized results list reads).
+    /// DeviceTask.Status of a run that has ended: Complete while results are left unchecked, CompleteActual once none
+    /// is (the state the authorized results list reads).
     /// </summary>
     public enum DeviceTaskState
     {

@@ -319,6 +319,18 @@ namespace Rotor.Process.Analysis.ViewModel
 
             }
 
+            // A run's task (Complete) becomes CompleteActual once none of its results is left unchecked.
+            foreach (long idTask in resultList.Select(o => o.IdTask).Distinct().ToList())
+            {
+                DeviceTask task = DeviceTask.SingleOrDefault(o => o.Id == idTask);
+                if (task != null && task.Status == (int)TasksLib.Process.DeviceTaskState.Complete
+                    && task.SampleResults.All(o => o.ResultStatus != (int)ResultStatus.NotChecked))
+                {
+                    task.Status = (int)TasksLib.Process.DeviceTaskState.CompleteActual;
+                    task.Save();
+                }
+            }
+
             // Runs once after the loop, even if nothing changed.
             App.EventsManager.RefreshAuthorizedList();
         }

@@ -319,7 +319,7 @@ namespace Rotor.Process.Analysis.ViewModel
                 return false;
             }
 
-            // With no lot values scanned nothing more can be shown, so the view closes; otherwise
+            // With no lot values scanned the serie is saved, which closes the view; otherwise
             // the filled rows are displayed.
             if (i > 0)
             {
@@ -330,7 +330,7 @@ namespace Rotor.Process.Analysis.ViewModel
             }
             else
             {
-                CloseCommand.Execute(null);
+                OnSaveExecute(null);
             }
             return true;
         }
