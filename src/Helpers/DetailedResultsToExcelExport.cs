@@ -90,6 +90,8 @@ namespace Rotor.Helpers
             DataTable dtChannelMixResults = null;
 
             var dtCommonResultsIndexes = new Dictionary<string, int>();
+            var dtMixResultsIndexes = new Dictionary<string, int>();
+            var dtChannelMixResultsIndexes = new Dictionary<string, int>();
             var dtChannelResultsIndexes = new Dictionary<long, Dictionary<string, int>>();
             foreach (var resultFunctionParameterValue in dtm.ResultFunctionParameterValues)
             {
@@ -249,7 +251,7 @@ namespace Rotor.Helpers
                                 }
                                 // Values of one parameter for different mixes fill cells of the
                                 // same row.
-                                DataRow rowItems = GetRowItemsForCommonDetailedResult(dtMixResults, dtCommonResultsIndexes, resultFunctionParameterValue);
+                                DataRow rowItems = GetRowItemsForCommonDetailedResult(dtMixResults, dtMixResultsIndexes, resultFunctionParameterValue);
                                 // Mix indexes are 0-based, but column 0 of the summary table holds
                                 // the parameter name, hence the +1. For example, the third mix of
                                 // the methodic goes to column 3.
@@ -283,7 +285,7 @@ namespace Rotor.Helpers
                             {
                                 if (dtChannelResultsIndexes[(long)resultFunctionParameterValue.IdReactionMix].ContainsKey(resultFunctionParameterValue.ChannelName))
                                 {
-                                    DataRow rowItems = GetRowItemsForCommonDetailedResult(dtChannelMixResults, dtCommonResultsIndexes, resultFunctionParameterValue);
+                                    DataRow rowItems = GetRowItemsForCommonDetailedResult(dtChannelMixResults, dtChannelMixResultsIndexes, resultFunctionParameterValue);
                                     rowItems[dtChannelResultsIndexes[(long)resultFunctionParameterValue.IdReactionMix][resultFunctionParameterValue.ChannelName]] = resultFunctionParameterValue.DisplayingValue;
                                 }
                             }

@@ -63,7 +63,7 @@ namespace DataAccess.Entities
         public int PositionNum { get; set; }
         public long? IdReagentRepeat { get; set; }
         public long? IdSample { get; set; }
-        public long IdReactionMix { get; set; }
+        public long? IdReactionMix { get; set; }
         [SubSonicStringLength(64), SubSonicNullString]
         public string Color { get; set; }
         public int RowIndex { get; set; }

@@ -86,10 +86,12 @@ namespace Rotor.Process.Admin.DataBaseArchiver
                     .And(SamplesTable.IdColumnQualifiedName)
                     .NotIn(
                         new Select(provider, ResultFunctionParameterValuesTable.IdSampleColumn)
-                        .From<ResultFunctionParameterValue>())
+                        .From<ResultFunctionParameterValue>()
+                        .Where(ResultFunctionParameterValuesTable.IdSampleColumn).IsNotNull())
                     .And(SamplesTable.IdColumnQualifiedName).NotIn(
                         new Select(provider, DeviceTaskMethodicPositionsTable.IdSampleColumn)
                         .From<DeviceTaskMethodicPosition>()
+                        .Where(DeviceTaskMethodicPositionsTable.IdSampleColumn).IsNotNull()
                     )
                     .And(SamplesTable.CreatedOnColumn)
                     .IsLessThanOrEqualTo(tillThisDate);
@@ -299,6 +301,7 @@ namespace Rotor.Process.Admin.DataBaseArchiver
                     }
                     ProgressBarDialog.Value += 1.0;
                 }
+                ProgressBarDialog.Remove();
                 // The task list in the UI is refreshed only after every task and the cleanup have
                 // succeeded.
                 App.EventsManager.RefreshTaskList();
@@ -433,7 +436,7 @@ namespace Rotor.Process.Admin.DataBaseArchiver
                         Color = position.Color,
                         RowIndex = position.RowIndex,
                         ColumnIndex = position.ColumnIndex,
-                        IdReactionMix = position.IdReactionMix.Value
+                        IdReactionMix = position.IdReactionMix
                     }.Save();
                 }
                 

@@ -1350,8 +1350,8 @@ namespace Rotor.Process.Admin.ViewModel
             ZipProtocolProvider.SetZipRemoteFileProperty(downloader, zipRemoteFile);
 
             downloader.Ending += DownloadArchiveEnding;
-            downloader.Start();
             isWaiting = true;
+            downloader.Start();
             do
             {
                 //wait when file will download
@@ -1650,10 +1650,9 @@ namespace Rotor.Process.Admin.ViewModel
                     #endregion
 
                     #region Reset task results
-                    // This clears IdResultCalculationFunction on every Test row, not only this
-                    // methodic's. The link is set again below for calculated tests of this
-                    // methodic.
-                    new Update<Test>(provider).Set(o => o.IdResultCalculationFunction == null).Execute();
+                    // This clears IdResultCalculationFunction on the Test rows of this methodic.
+                    // The link is set again below for its calculated tests.
+                    new Update<Test>(provider).Set(o => o.IdResultCalculationFunction == null).Where(o => o.IdMethodic == md.Id).Execute();
 
                     #endregion
 
@@ -2264,9 +2263,7 @@ namespace Rotor.Process.Admin.ViewModel
                         .Where(MatrixSourcesTable.IdMatrixColumn).In(matrices)).Execute();
 
                 new Delete<MatrixClauseColumnThreasholdValue>(provider)
-                    .Where(MatrixClauseColumnThreasholdValuesTable.IdColumn).In(new Select
-                        (provider, MatrixSourcesTable.IdColumn).From<MatrixSource>()
-                        .Where(MatrixSourcesTable.IdMatrixColumn).In(matrices)).Execute();
+                    .Where(MatrixClauseColumnThreasholdValuesTable.IdColumn).In(itp.Concat(itn)).Execute();
 
                 if (itp.Count > 0)
                 {

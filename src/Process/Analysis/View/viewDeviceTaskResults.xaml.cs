@@ -162,7 +162,8 @@ namespace Rotor.Process.Analysis.View
 
         private void RecalculateOnFilterChanged_OnCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = ((RunData)((FrameworkElement)sender).DataContext).CanRecalculate();
+            RunData runData = ((FrameworkElement)sender).DataContext as RunData;
+            e.CanExecute = runData != null && runData.CanRecalculate();
         }
 
         private void CopyFakeResults_OnExecuted(object sender, ExecutedRoutedEventArgs e)

@@ -167,7 +167,7 @@ namespace Rotor.Process.Analysis.ViewModel
         #region Private Methods
 
         /// <summary>
-        /// If building the results view throws, the exception is swallowed and the current content
+        /// If building the results view throws, the exception is logged and the current content
         /// stays unchanged.
         /// </summary>
         protected void EditTask(DeviceTask task, Boolean noResults)
@@ -176,7 +176,7 @@ namespace Rotor.Process.Analysis.ViewModel
             try
             {
                 vm = new vmDeviceTaskResults(task, noResults);
-            }catch (Exception){}
+            }catch (Exception exc){ new UnknownException(exc); }
             
             if (vm != null)
                 ChangeContent(vm);

@@ -73,7 +73,7 @@ namespace Rotor.Process.Analysis.ViewModel
             DeviceTasks.Refresh();
 
             OnPropertyChanged("DeviceTasks");
-            SelectedTaskIndex = oldIndex <= DeviceTasks.Count ? oldIndex : 0;
+            SelectedTaskIndex = oldIndex < DeviceTasks.Count ? oldIndex : 0;
             OnPropertyChanged("SelectedTaskIndex");
         }
         #endregion Конструкторы

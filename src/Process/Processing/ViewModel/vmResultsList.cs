@@ -192,7 +192,7 @@ namespace Rotor.Process.Processing.ViewModel
 			get { return selectedTask; }
 			set {
 				((SampleTaskProvider)Samples.ItemsProvider).IdPatient = null;
-				((SampleTaskProvider)Samples.ItemsProvider).IdTask = -1;
+				((SampleTaskProvider)Samples.ItemsProvider).IdTask = value != null ? value.Id : -1;
 
 				if (selectedTask != value) {
 					selectedTask = value;
@@ -218,7 +218,7 @@ namespace Rotor.Process.Processing.ViewModel
 			get { return selectedPatient; }
 			set {
 				((SampleTaskProvider)Samples.ItemsProvider).IdTask = null;
-				((SampleTaskProvider)Samples.ItemsProvider).IdPatient = -1;
+				((SampleTaskProvider)Samples.ItemsProvider).IdPatient = value != null ? value.Id : -1;
 
 				if (selectedPatient != value) {
 					selectedPatient = value;

@@ -370,12 +370,15 @@ namespace Rotor.Process.Processing.ViewModel {
             switch (e.Action) {
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Add:
                     refreshSeries();
+                    refreshUsers();
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
                     // Pruning runs before the refresh so the query sees the final selection.
-                    // Pruning series here also refreshes the user list through the series handler.
+                    // The user list is refreshed here too, as it is filtered by the methodics
+                    // when no series is selected.
                     removeSelected(e.OldItems, parameter.SelectedSeries);
                     refreshSeries();
+                    refreshUsers();
                     break;
             }
         }

@@ -184,7 +184,7 @@ namespace Rotor.Process.Processing.ViewModel
 			// string means no filter was set for that field.
 			MainContent.SetParameters(new[] {
 				new ReportParameter("DateFrom", param.FilterFromDate.ToShortDateString()),
-				new ReportParameter("DateTo", param.FilterToDate.ToShortDateString()),
+				new ReportParameter("DateTo", FilterToDate.ToShortDateString()),
 				new ReportParameter("Devices", publishParameters(param.SelectedDevices)),
 				new ReportParameter("DeviceModels", publishParameters(param.SelectedModels)),
 				new ReportParameter("Methodics", publishParameters(param.SelectedMethodics)),
