@@ -67,6 +67,7 @@ namespace Rotor
         public static readonly bool SimplifiedSamplesInputMode = Settings.Default.SimplifiedSamplesInputMode;
 
         private static readonly object cs = new object();
+        private static Thread driversThread;
 
         public static Mutex oneinstance;
         
@@ -480,7 +481,12 @@ namespace Rotor
             }
             catch (Exception e)
             {
-                AppLog.Log(e);
+                if (AppLog != null)
+                {
+                    AppLog.Log(e);
+                }
+                MessageDialog.ShowError(Rotor.Properties.Resources.InitError);
+                havetoexit = true;
             }
         }
 
@@ -967,9 +973,9 @@ namespace Rotor
                 new Thread(
                     delegate(object o)
                         {
-                            while (!Monitor.TryEnter(cs, 300))
+                            if (driversThread != null)
                             {
-                                Thread.Sleep(300);
+                                driversThread.Join();
                             }
                             if (Current == null)
                             {
@@ -1063,7 +1069,8 @@ namespace Rotor
                 {
                     DeviceModels.Remove(d.Name);
                 }
-                new Thread(InitializeDeviceModelsDrivers).Start(initializableDevices);
+                driversThread = new Thread(InitializeDeviceModelsDrivers);
+                driversThread.Start(initializableDevices);
             }
         }
 
@@ -1085,25 +1092,33 @@ namespace Rotor
 					var ts = new List<Thread>();
 					foreach (var d in deviceModels)
 					{
-						try
+						var thread = new Thread(log =>
 						{
-							var thread = new Thread(d.Initialize);
-							ts.Add(thread);
-							thread.Start(AppLog);
-							AnalyticsMonitor.TrackFeature(string.Format("Driver:{0}",d.Name));
-
-						}
-						catch (DriverInitializationException e)
-						{
-							unInitializableDevices.Add(d);
-							MessageDialog.ShowError(e.Message, e.Caption);
-							Helpers.Shugar.ShowErrorMessage(string.Format(Rotor.Properties.Resources.FailToInitializeDriver, d.Name));
-						}
-						catch (Exception)
-						{
-							unInitializableDevices.Add(d);
-							Helpers.Shugar.ShowErrorMessage(string.Format(Rotor.Properties.Resources.FailToInitializeDriver, d.Name));
-						}
+							try
+							{
+								d.Initialize(log);
+							}
+							catch (DriverInitializationException e)
+							{
+								lock (unInitializableDevices)
+								{
+									unInitializableDevices.Add(d);
+								}
+								MessageDialog.ShowError(e.Message, e.Caption);
+								Helpers.Shugar.ShowErrorMessage(string.Format(Rotor.Properties.Resources.FailToInitializeDriver, d.Name));
+							}
+							catch (Exception)
+							{
+								lock (unInitializableDevices)
+								{
+									unInitializableDevices.Add(d);
+								}
+								Helpers.Shugar.ShowErrorMessage(string.Format(Rotor.Properties.Resources.FailToInitializeDriver, d.Name));
+							}
+						});
+						ts.Add(thread);
+						thread.Start(AppLog);
+						AnalyticsMonitor.TrackFeature(string.Format("Driver:{0}",d.Name));
 					}
 
 					do

@@ -277,8 +277,8 @@ namespace Rotor.ASTM
         }
         patientResultsInfo.PatientBirthdate = sampleOrder.Sample.Patient.Birthday;
         // Info is split on single spaces: first word surname, second name, third second surname;
-        // extra words are dropped and Info must not be null.
-        var patientName = sampleOrder.Sample.Patient.Info.Split(' ');
+        // extra words are dropped, and a patient without Info is sent with an empty name.
+        var patientName = (sampleOrder.Sample.Patient.Info ?? "").Split(' ');
         if (patientName.Length > 0)
         {
           patientResultsInfo.PatientSurname = patientName[0];
@@ -599,7 +599,7 @@ namespace Rotor.ASTM
                           {
                             IdReagentRepeat = reps.Id,
                             PositionNum = pos,
-                            IdReactionMix = reactionMix.Id,
+                            IdReactionMix = reactionMix == null ? (long?)null : reactionMix.Id,
                             IdTaskMethodic = deviceTaskMethodic.Id,
                             Color = System.Windows.Media.Colors.LightGreen.ToString()
                           };
@@ -689,7 +689,7 @@ namespace Rotor.ASTM
                         var taskMethodicPosition = new DeviceTaskMethodicPosition
                         {
                           IdSample = sample.Id,
-                          IdReactionMix = reactionMix.Id,
+                          IdReactionMix = reactionMix == null ? (long?)null : reactionMix.Id,
                           IdTaskMethodic = deviceTaskMethodic.Id,
                           PositionNum = pos,
                           Color = System.Windows.Media.Colors.LightGreen.ToString()

@@ -29,7 +29,7 @@ namespace Rotor.View
                     {
                         // The string must match the view model's property name exactly, or address
                         // changes are ignored.
-                        if (p.PropertyName == "Source")
+                        if (p.PropertyName == "Source" && sender == vm)
                         {
                             webBrowser.Source = vm.Source;
                         }

@@ -72,20 +72,20 @@ namespace Rotor.ViewModel
 
         public static void InsertPwd(ref string connectionString, string pass) 
         {
-            Regex re = new Regex(@"Pwd\s*=\s*\S*;");
-            Regex passwordRe = new Regex(@"=\s*\S*[^;]");
+            Regex re = new Regex(@"Pwd\s*=\s*[^;]*;");
+            Regex passwordRe = new Regex(@"=\s*[^;]*");
             Match passwordMatch = re.Match(connectionString);
             if (passwordMatch.Success)
             {
                 Match valueMatch = passwordRe.Match(passwordMatch.Value);
                 if (valueMatch.Success)
                 {
-                    connectionString = re.Replace(connectionString, string.Format("Pwd={0};", pass));
+                    connectionString = re.Replace(connectionString, string.Format("Pwd={0};", pass.Replace("$", "$$")));
                 }
             }
             else 
             {
-                connectionString = connectionString + string.Format("Pwd={0};", pass); 
+                connectionString = connectionString + (connectionString.Length == 0 || connectionString.EndsWith(";") ? "" : ";") + string.Format("Pwd={0};", pass); 
             }
         }
 

@@ -13,6 +13,7 @@ using AstmLib.Hardware.TcpIp;
 using AstmLib.Records;
 using Rotor.ASTM;
 using RotorExternalDataExchange.ASTM;
+using SubSonic.Query;
 using Xunit;
 
 namespace Rotor.Tests
@@ -258,11 +259,13 @@ namespace Rotor.Tests
             }
         }
 
-        // A patient imported from the LIS may have no name: it is sent with an empty one.
+        // A patient imported from the LIS may have no name: it is sent with an empty one, also when an
+        // older database keeps NULL for it.
         [Theory]
-        [InlineData("Petrov Petr Petrovich", "Petrov^Petr^Petrovich")]
-        [InlineData(null, "^^")]
-        public void SampleResults_ReachTheLisAsHPORL(string info, string name)
+        [InlineData("Petrov Petr Petrovich", "Petrov^Petr^Petrovich", false)]
+        [InlineData(null, "^^", false)]
+        [InlineData(null, "^^", true)]
+        public void SampleResults_ReachTheLisAsHPORL(string info, string name, bool storedNull)
         {
             string unique = Guid.NewGuid().ToString("N").Substring(0, 8);
             var methodic = new Methodic { Name = "M " + unique, ShortName = "M", Code = "M" + unique };
@@ -271,6 +274,10 @@ namespace Rotor.Tests
             test.Save();
             var patient = new Patient { Info = info, Sex = (int)Sex.Male, Birthday = new DateTime(1980, 5, 17), LisId = "L" + unique };
             patient.Save();
+            if (storedNull)
+            {
+                new CodingHorror(ROTOR_DB_dboDB.dbo, "UPDATE Patients SET Info = NULL WHERE Id = @1", patient.Id).Execute();
+            }
             var sample = new Sample { Prefix = "", Number = "N" + unique, Suffix = "", IdPatient = patient.Id, SamplingDate = new DateTime(2024, 3, 1), SenderInfo = "Dept 3", SenderOrganization = "Clinic 1" };
             sample.Save();
             var order = new SampleOrder { IdSample = sample.Id, IdMethodic = methodic.Id, Status = (int)OrderStatus.Processed, LisUserField = "UF", CreatedOn = new DateTime(2024, 3, 1, 10, 20, 30) };

@@ -23,9 +23,8 @@ namespace Rotor.Versions.Updates
             sb.AppendLine("BEGIN");
 
             sb.AppendLine("  DECLARE IndexColumnCount INT;");
-            // Matching is case-insensitive and ignores the schema. A same-named index in another
-            // schema still triggers the drop.
-            sb.AppendLine("  SELECT COUNT(*) INTO IndexColumnCount FROM information_schema.statistics WHERE lower(table_name) = lower(tblName) AND lower(index_name) = lower(ndxName);");
+            // Matching is case-insensitive and limited to the given schema.
+            sb.AppendLine("  SELECT COUNT(*) INTO IndexColumnCount FROM information_schema.statistics WHERE lower(table_schema) = lower(tblSchema) AND lower(table_name) = lower(tblName) AND lower(index_name) = lower(ndxName);");
             sb.AppendLine("  IF IndexColumnCount > 0 THEN ");
             sb.AppendLine("    SET @SQLStatement = CONCAT('ALTER TABLE `', tblSchema, '`.`', tblName, '` DROP INDEX `', ndxName, '`, DROP FOREIGN KEY `', ndxName, '`;');");
             sb.AppendLine("    PREPARE s FROM @SQLStatement; ");

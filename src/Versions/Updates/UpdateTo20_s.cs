@@ -87,12 +87,11 @@ namespace Rotor.Versions.Updates
 
         sb.AppendLine("CREATE OR REPLACE DEFINER = 'root'@'localhost' VIEW ROTOR_DB_dbo.repeatsstatistics AS SELECT");
         // For example, RepeatCount values 3 and 2 with a mixCount of 2 give 5 - 2 = 3 repeats.
-        // Methodics without reaction mixes drop out, because the joins below are inner joins.
+        // Methodics without reaction mixes drop out, because the join below is an inner join.
         sb.AppendLine("  `counter`.`IdMethodic` AS `IdMethodic`, `counter`.`idSerie` AS `idserie`, `counter`.`CreatedBy` AS `CreatedBy`, 'sample' AS `sname`, (SUM(`counter`.`RepeatCount`) - mc.`mixCount`) AS `repeats`");
         sb.AppendLine("FROM");
-        sb.AppendLine("  ((`sampleordersveiw` `counter`");
-        sb.AppendLine("  JOIN `reactionmixes` `rm` ON ((`rm`.`IdMethodic` = `counter`.`IdMethodic`)))");
-        sb.AppendLine("  JOIN `mixcounts` `mc` ON ((`mc`.`idmethodic` = `rm`.`IdMethodic`)))");
+        sb.AppendLine("  (`sampleordersveiw` `counter`");
+        sb.AppendLine("  JOIN `mixcounts` `mc` ON ((`mc`.`idmethodic` = `counter`.`IdMethodic`)))");
         sb.AppendLine("GROUP BY");
         sb.AppendLine("  `counter`.`IdMethodic`, `counter`.`idSerie`, `counter`.`CreatedBy`;");
 
