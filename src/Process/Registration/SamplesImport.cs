@@ -231,6 +231,10 @@ namespace Rotor.Process.Registration
 				{
 					outputSt.Append(Localization.SamplesImportRes.MethodicsFileHeader).Append(';');
 				}
+				else if (i == schema.PatientIdIndx)
+				{
+					outputSt.Append(Localization.SamplesImportRes.PatientIdFileHeader).Append(';');
+				}
 			}
 
 			outputSt.Append(Environment.NewLine);
@@ -286,7 +290,7 @@ namespace Rotor.Process.Registration
 
 			var outputSt = new StringBuilder();
 
-			// This is the same walk as the header, plus PatientIdIndx. Every field, the last
+			// This is the same walk as the header. Every field, the last
 			// included, is followed by ';'. With prefix at 0, number at 1 and PropertiesCount 1,
 			// sample A/123 gives "A;123;".
 			for (int i = 0; i <= schema.PropertiesCount; i++)

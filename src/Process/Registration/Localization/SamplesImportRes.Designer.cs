@@ -68,6 +68,12 @@ namespace Rotor.Process.Registration.Localization {
             }
         }
 
+        public static string PatientIdFileHeader {
+            get {
+                return ResourceManager.GetString("PatientIdFileHeader", resourceCulture);
+            }
+        }
+
         public static string PatientInfoFileHeader {
             get {
                 return ResourceManager.GetString("PatientInfoFileHeader", resourceCulture);

@@ -23,6 +23,10 @@ namespace Rotor.Process.Registration.View
 
         void viewSampleRegistration_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue != null)
+            {
+                ((vmSampleRegistration)e.OldValue).SampleAlreadyExists -= viewSampleRegistration_SampleAlreadyExists;
+            }
             if (DataContext != null)
             {
                 ((vmSampleRegistration)DataContext).SampleAlreadyExists += viewSampleRegistration_SampleAlreadyExists;

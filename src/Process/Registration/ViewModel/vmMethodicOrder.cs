@@ -218,11 +218,11 @@ namespace Rotor.Process.Registration.ViewModel
             {
                 if (value != null)
                 {
+                    SelectedSampleIndex = -1;
 
                     if (value.IsNew())
                     {
                         var currentSample = value;
-                        SelectedSampleIndex = -1;
                         // The index is found by scanning OrderedSamples; if a new sample with the
                         // same FullId is already in the list, that existing instance is selected
                         // instead of adding a second copy.

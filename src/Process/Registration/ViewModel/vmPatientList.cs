@@ -6,6 +6,7 @@ using Rotor.Process.Registration.View;
 using Rotor.Process.Registration.ViewModel;
 using DataAccess.Entities;
 using DataAccess.Providers;
+using SubSonic.DataProviders;
 using SubSonic.Query;
 using Utilities.DataVirtualization;
 using Utilities.MVVM;
@@ -114,11 +115,18 @@ namespace Rotor.Process.Registration.ViewModel
                         // The local copy gives the query lambdas a separate variable for each loop
                         // pass.
                         var pp = p;
-                        // Открепление образцов от пациента
-                        new Update<Sample>(new ROTOR_DB_dboDB().Provider).Set(SamplesTable.IdPatientColumn).EqualTo(null).Where<Sample>(o => o.IdPatient == pp.Id).Execute();
-                        new Update<ArchivedSample>(new ROTOR_DB_dboDB().Provider).Set(ArchivedSamplesTable.IdPatientColumn).EqualTo(null).Where<ArchivedSample>(o => o.IdPatient == pp.Id).Execute();
-                        // Удаление пациента
-                        p.Delete();
+                        // The samples are detached and the patient deleted in one transaction, so a
+                        // failed delete leaves the samples linked.
+                        using (SharedDbConnectionScope scope = new SharedDbConnectionScope(new ROTOR_DB_dboDB().Provider))
+                        using (var transaction = scope.CurrentConnection.BeginTransaction())
+                        {
+                            // Открепление образцов от пациента
+                            new Update<Sample>(new ROTOR_DB_dboDB().Provider).Set(SamplesTable.IdPatientColumn).EqualTo(null).Where<Sample>(o => o.IdPatient == pp.Id).Execute();
+                            new Update<ArchivedSample>(new ROTOR_DB_dboDB().Provider).Set(ArchivedSamplesTable.IdPatientColumn).EqualTo(null).Where<ArchivedSample>(o => o.IdPatient == pp.Id).Execute();
+                            // Удаление пациента
+                            p.Delete();
+                            transaction.Commit();
+                        }
                     }
                     catch (Exception x)
                     {

@@ -46,6 +46,8 @@ namespace Rotor.Process.Registration.ViewModel {
 				: Sample_Patient.Find(o => o.IdPatient == EditingPatient.Id)
 				                .Where(o => o.CreatedOn >= this.SamplesShowFromDate && o.CreatedOn <= this.SamplesShowToDate.AddDays(1));
 			foreach (var sample in samples) Samples.Add(sample);
+			fromDate = this.SamplesShowFromDate;
+			toDate = this.SamplesShowToDate;
 			DoPrepareEditSample += prepareEditSample;
 			DoPrepareSampleRegistration += (o) => o.HidePatientInfo();
 			OnSave += this.vmPersonRegistration_OnSave;
@@ -54,7 +56,7 @@ namespace Rotor.Process.Registration.ViewModel {
 		private void EventsManager_OnRefreshSamples(object sender, DataEventArgs<Patient> e) {
 			// Events for other patients are ignored, and the last range chosen in the filter is
 			// reused.
-			if (e.Data == EditingPatient.Entity) {
+			if (Equals(e.Data, EditingPatient.Entity)) {
 				RefreshSamples(this.fromDate, this.toDate);
 			}
 		}
@@ -79,13 +81,16 @@ namespace Rotor.Process.Registration.ViewModel {
 					.Where(o => o.CreatedOn >= from && o.CreatedOn <= to.AddDays(1) && o.CreatedBy == Environment.UserInfo)
 				: Sample_Patient.Find(o => o.IdPatient == EditingPatient.Id)
 					.Where(o => o.CreatedOn >= from && o.CreatedOn <= to.AddDays(1));
-			// Unsaved samples are left in the list, and stored samples already present are not
-			// added twice.
+			// Unsaved samples are left in the list, stored samples outside the range are removed,
+			// and stored samples already present are not added twice.
 			var list = new List<Sample_Patient>();
 			foreach (var sample in Samples) {
 				if (!sample.IsNew()) {
 					list.Add(sample);
 				}
+			}
+			foreach (var sample in list) {
+				if (!samples.Contains(sample)) Samples.Remove(sample);
 			}
 			foreach (var sample in samples) {
 				if (!list.Contains(sample)) {

@@ -85,18 +85,17 @@ namespace Rotor.Process.Registration.ViewModel {
 
         public DateTime SamplesShowFromDate {
             get {
-                // The stored dates are only compared, never returned. While the range is in order
-                // the getters report the default window ending today, and an inverted range widens
-                // the filter to all dates.
+                // While the range is in order the getters report the stored dates, and an inverted
+                // range widens the filter to all dates.
                 return samplesShowFromDate <= samplesShowToDate
-                           ? DateTime.Today.AddDays(-Properties.Settings.Default.OldSamplesIgnoreLastDays)
+                           ? samplesShowFromDate
                            : DateTime.MinValue;
             }
             protected set { samplesShowFromDate = value; }
         }
 
         public DateTime SamplesShowToDate {
-            get { return samplesShowFromDate <= samplesShowToDate ? DateTime.Today : DateTime.MaxValue; }
+            get { return samplesShowFromDate <= samplesShowToDate ? samplesShowToDate : DateTime.MaxValue; }
             protected set { samplesShowToDate = value; }
         }
 

@@ -32,6 +32,8 @@ namespace Rotor.Process.Registration.ViewModel
 			sampleQuery.SelectColumnList = filterString; // восстанавливаем выборку
 
 			var tblSource = new dsSamplesMatrix();
+			// Disposing the reader also closes its connection.
+			using (rowsReader)
 			while (rowsReader.Read())
 			{
 				// A NULL birthday stays DateTime.MinValue.
