@@ -45,9 +45,9 @@ namespace Rotor.Process.Registration.ViewModel
 				// patient id is present.
 				var patientId = -1;
 				var sexCode = 0;
-				if (rowsReader[DataAccess.Entities.ReportBySamplesTable.IdPatientAColumn] is int)
+				if (rowsReader[DataAccess.Entities.ReportBySamplesTable.IdPatientAColumn] is long)
 				{
-					patientId = (int)rowsReader[DataAccess.Entities.ReportBySamplesTable.IdPatientAColumn];
+					patientId = (int)(long)rowsReader[DataAccess.Entities.ReportBySamplesTable.IdPatientAColumn];
 					sexCode = (int)rowsReader[DataAccess.Entities.ReportBySamplesTable.PatientSexColumn];
 				}
 
