@@ -255,7 +255,7 @@ namespace Rotor.Helpers
                                 // Mix indexes are 0-based, but column 0 of the summary table holds
                                 // the parameter name, hence the +1. For example, the third mix of
                                 // the methodic goes to column 3.
-                                rowItems[(int)(mixesIndexes[(long)resultFunctionParameterValue.IdReactionMix] + 1)] = resultFunctionParameterValue.DisplayingValue;
+                                rowItems[mixesIndexes[(long)resultFunctionParameterValue.IdReactionMix] + 1] = resultFunctionParameterValue.DisplayingValue;
                             }
                         }
                         else
@@ -315,7 +315,7 @@ namespace Rotor.Helpers
                         DataRow rowItems = GetRowItemsForCommonDetailedResult(dtChannelResults, dtCommonResultsIndexes, resultFunctionParameterValue);
                         // Channel indexes are 0-based in methodic order, and +1 skips the name
                         // column.
-                        rowItems[(int)(summaryChannelColumns[resultFunctionParameterValue.ChannelName] + 1)] = resultFunctionParameterValue.DisplayingValue;
+                        rowItems[summaryChannelColumns[resultFunctionParameterValue.ChannelName] + 1] = resultFunctionParameterValue.DisplayingValue;
                     }
                 }
             }
@@ -516,9 +516,9 @@ namespace Rotor.Helpers
                             if (samplesIdAndMixIdPositionIndexes.ContainsKey(value.Key))
                             {
                                 var dict = samplesIdAndMixIdPositionIndexes[value.Key];
-                                if (dict.ContainsKey((long)mixSampleVal.Key))
+                                if (dict.ContainsKey(mixSampleVal.Key))
                                 {
-                                    dtPositions.Rows[dict[(long)mixSampleVal.Key]].SetField(variableVal.Value.First, value.Value.DisplayingValue);
+                                    dtPositions.Rows[dict[mixSampleVal.Key]].SetField(variableVal.Value.First, value.Value.DisplayingValue);
                                 }
                             }
                         }
@@ -527,9 +527,9 @@ namespace Rotor.Helpers
                             if (reagentRepeatsIdAndMixIdPositionIndexes.ContainsKey(value.Key))
                             {
                                 var dict = reagentRepeatsIdAndMixIdPositionIndexes[value.Key];
-                                if (dict.ContainsKey((long)mixSampleVal.Key))
+                                if (dict.ContainsKey(mixSampleVal.Key))
                                 {
-                                    dtPositions.Rows[dict[(long)mixSampleVal.Key]].SetField(variableVal.Value.First, value.Value.DisplayingValue);
+                                    dtPositions.Rows[dict[mixSampleVal.Key]].SetField(variableVal.Value.First, value.Value.DisplayingValue);
                                 }
                             }
                         }
