@@ -42,7 +42,7 @@ namespace Rotor.Helpers
 
             // Reschedules only after both updates succeed; if either throws, the check stops
             // repeating.
-            TaskScheduler.Add(60000 * Settings.Default.SerieStatusCheckPeriod, checkSeriesStatus);
+            TaskScheduler.Add(CheckSeriesStatusPeriod * Settings.Default.SerieStatusCheckPeriod, checkSeriesStatus);
         }
             
         

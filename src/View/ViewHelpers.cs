@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using DataAccess.Entities;
+using DataAccess.Enums;
 
 namespace Rotor.View
 {
@@ -108,7 +109,7 @@ namespace Rotor.View
         {
             get
             {
-                return Methodic.Find(o => o.Status == 1 || o.Status == 2).OrderBy(o => o.ShortName).ToList();
+                return Methodic.Find(o => o.Status == (int)MethodicStatus.Active || o.Status == (int)MethodicStatus.Blocked).OrderBy(o => o.ShortName).ToList();
             }
         }
     }
