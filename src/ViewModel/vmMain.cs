@@ -83,12 +83,12 @@ namespace Rotor.ViewModel
                             {
                                 // Every item is assumed to be a UserMenuItem; any other
                                 // IUserMenuItem makes the cast yield null and the next line throw.
-                                UserMenuItem cmenuit = it as UserMenuItem;
-                                if (cmenuit.MenuFunction != null)
+                                UserMenuItem menuItem = it as UserMenuItem;
+                                if (menuItem.MenuFunction != null)
                                 {
                                     // Only items carrying a menu function get a command; group
                                     // items without one keep whatever command they already had.
-                                    cmenuit.Command = new RelayCommand<IUserMenuItem>(o => MenuItemExecute(o));
+                                    menuItem.Command = new RelayCommand<IUserMenuItem>(o => MenuItemExecute(o));
                                 }
                             }
                         }
@@ -179,17 +179,17 @@ namespace Rotor.ViewModel
         /// </summary>
         private IMultiViewWorkspace MenuItemExecute(IUserMenuItem item)
         {
-            UserMenuItem tmp = item as UserMenuItem;
-            if (tmp != null)
+            UserMenuItem menuItem = item as UserMenuItem;
+            if (menuItem != null)
             {
-                if (tmp.MenuFunction is VisualFunction)
+                if (menuItem.MenuFunction is VisualFunction)
                 {
-                    VisualFunction vf = tmp.MenuFunction as VisualFunction;
+                    VisualFunction vf = menuItem.MenuFunction as VisualFunction;
                     CreateWorkspace(vf.WorkspaceType, vf.CreateWorkspace);
                 }
-                else if (tmp.MenuFunction is CustomActionVisualFunction)
+                else if (menuItem.MenuFunction is CustomActionVisualFunction)
                 {
-                    CustomActionVisualFunction vf = tmp.MenuFunction as CustomActionVisualFunction;
+                    CustomActionVisualFunction vf = menuItem.MenuFunction as CustomActionVisualFunction;
                     vf.ExecuteCustomAction();
                 }
             }
