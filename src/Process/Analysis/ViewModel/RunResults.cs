@@ -359,8 +359,7 @@ namespace Rotor.Process.Analysis.ViewModel
 
             foreach (SampleResult_ByTask result in ResultList)
             {
-                SampleResult_ByTask sResult = result;
-                SampleResult samplresult = results.FirstOrDefault(o => o.Id == sResult.Id);
+                SampleResult samplresult = results.FirstOrDefault(o => o.Id == result.Id);
                 if ((samplresult != null) && (result.ResultStatus == (int)result.NewStatus))
                 {
                     result.ResultStatus = samplresult.ResultStatus;

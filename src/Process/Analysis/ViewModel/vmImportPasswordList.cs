@@ -59,9 +59,7 @@ namespace Rotor.Process.Analysis.ViewModel
                 case NotifyCollectionChangedAction.Remove:
                     foreach (ImportPassword pass in e.OldItems)
                     {
-                        // Local copy so each delete predicate captures its own item.
-                        var pass2 = pass;
-                        ImportPassword.Delete(o => o.Id == pass2.Id);
+                        ImportPassword.Delete(o => o.Id == pass.Id);
                     }
                     break;
             }

@@ -242,8 +242,7 @@ namespace Rotor.Process.Analysis.ViewModel
             var x = 0;
             foreach (double v in values)
             {
-                double v1 = v;
-                ValuesList[x++].Value = v1.ToString();
+                ValuesList[x++].Value = v.ToString();
             }
             OnSaveExecute(null);
         }
