@@ -110,12 +110,12 @@ namespace Rotor.Process.Analysis.View
         {
             // The export takes the grid's selected rows, not the view model's selection. The flag
             // is false here and true in the tech-data variant.
-            DeviceTaskExportImport.ExportDeviceTasks((IEnumerable<DeviceTask>)((ExtendedDataGrid)dgTask).BindableSelectedItems, false);
+            DeviceTaskExportImport.ExportDeviceTasks((IEnumerable<DeviceTask>)dgTask.BindableSelectedItems, false);
         }
 
         private void ExportDeviceTaskWithTechData_OnExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            DeviceTaskExportImport.ExportDeviceTasks((IEnumerable<DeviceTask>)((ExtendedDataGrid)dgTask).BindableSelectedItems, true);
+            DeviceTaskExportImport.ExportDeviceTasks((IEnumerable<DeviceTask>)dgTask.BindableSelectedItems, true);
         }
 
         private void ImportDeviceTask_OnExecuted(object sender, ExecutedRoutedEventArgs e)
