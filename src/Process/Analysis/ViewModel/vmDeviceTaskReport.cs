@@ -24,7 +24,7 @@ namespace Rotor.Process.Analysis.ViewModel
             // The data source must be registered before ReportPath is set and Refresh is called,
             // or the report renders without data.
             MainContent.AddDataSource(dataSource, "dsDeviceTask_DeviceTask");
-            MainContent.ReportPath = ReportsManager.GetReportPath("DeviceTask.rdlc");
+            MainContent.ReportPath = ReportsManager.GetReportPath(ReportsManager.DeviceTaskReport);
             MainContent.Refresh();
             CommonLib.AnalyticsMonitor.TrackFeature("DeviceTaskReport");
         }

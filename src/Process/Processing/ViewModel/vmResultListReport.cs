@@ -19,7 +19,7 @@ namespace Rotor.Process.Processing.ViewModel
 {
     public class vmResultListReport : MultiViewWorkspace<MSReportingReportViewer>
     {
-        public vmResultListReport(IEnumerable<long> results) : this(results, "ResultsList.rdlc") { }
+        public vmResultListReport(IEnumerable<long> results) : this(results, ReportsManager.ResultsListReport) { }
         /// <summary>
         /// The data is loaded before the constructor body runs, so the dataset is already filled
         /// when it is bound under "dsResultsList_Results".
@@ -34,13 +34,13 @@ namespace Rotor.Process.Processing.ViewModel
         public vmResultListReport(DataSet dt, string dtName, string blank)
         {
             MainContent.AddDataSource(dt, dtName);
-            if (blank == "ResultsList.rdlc")
+            if (blank == ReportsManager.ResultsListReport)
             {
-                MainContent.ReportPath = ReportsManager.GetReportPath("ResultsList.rdlc");
+                MainContent.ReportPath = ReportsManager.GetReportPath(ReportsManager.ResultsListReport);
             }
             else if (String.IsNullOrEmpty(blank))
             {
-                MainContent.ReportPath = ReportsManager.GetReportPath("DefaultResultsBlank.rdlc");
+                MainContent.ReportPath = ReportsManager.GetReportPath(ReportsManager.DefaultResultsBlankReport);
             }
             else
             {
@@ -99,7 +99,7 @@ namespace Rotor.Process.Processing.ViewModel
         {
             var data = FillFakeResultTable();
             MainContent.AddDataSource(data, "dsResultsList_Results");
-            MainContent.ReportPath = ReportsManager.GetReportPath("DefaultResultsBlank.rdlc");
+            MainContent.ReportPath = ReportsManager.GetReportPath(ReportsManager.DefaultResultsBlankReport);
             MainContent.Refresh();
         }
 

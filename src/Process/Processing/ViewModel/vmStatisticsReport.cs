@@ -102,7 +102,7 @@ namespace Rotor.Process.Processing.ViewModel
 		{
 			DisplayName = StatisticsRes.Statistics;
 			MainContent.AddDataSource(data, "Statistics_Stat");
-			MainContent.ReportPath = ReportsManager.GetReportPath("StatisticsBlank.rdlc");
+			MainContent.ReportPath = ReportsManager.GetReportPath(ReportsManager.StatisticsBlankReport);
 			// The fields are set directly from the parameter defaults so that the setters do not
 			// run, because they would shift the end date again and run an extra report.
 			filterFromDate = param.FilterFromDate;
