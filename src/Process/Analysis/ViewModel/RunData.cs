@@ -76,7 +76,7 @@ namespace Rotor.Process.Analysis.ViewModel
 
         public bool CanRecalculate()
         {
-            return deviceModel != null && deviceModel.IsInitialized && TaskMethodic.Task.Status == 1;
+            return deviceModel != null && deviceModel.IsInitialized && TaskMethodic.Task.Status == (int)TasksLib.Process.DeviceTaskState.Complete;
         }
 
         public void Recalculate()

@@ -183,7 +183,7 @@ namespace Rotor.Process.Analysis.ViewModel
 
         public bool CanExecuteRepeatTaskAnalyzeCommand()
         {
-            return Task.Status == 1 && Runs.Any(o => o.Results.CanExecuteRepeatAnalyzeAllCommand());
+            return Task.Status == (int)TasksLib.Process.DeviceTaskState.Complete && Runs.Any(o => o.Results.CanExecuteRepeatAnalyzeAllCommand());
         }
 
         public void RepeatTaskAnalyze()

@@ -15,6 +15,7 @@ using CommonLib;
 using DeviceHighDriverLib.Helpers;
 
 using DataAccess.Entities;
+using DataAccess.Enums;
 using DataAccess.Entities.Queries;
 using DataAccess.Providers;
 using Rotor.Process.Analysis.Localization;
@@ -344,7 +345,7 @@ namespace Rotor.Process.Analysis.ViewModel
         /// </summary>
         public void RepeatTaskAnalyze()
         {
-            var tasks = SelectedTaskList.Where(o => o.Status == 1).ToList();
+            var tasks = SelectedTaskList.Where(o => o.Status == (int)TasksLib.Process.DeviceTaskState.Complete).ToList();
             if (tasks.Count == 0)
                 return;
 
@@ -363,9 +364,9 @@ namespace Rotor.Process.Analysis.ViewModel
                         // included only when the user asks to include rejected ones.
                         var results = results1
                             .Where(result =>
-                                    result.ResultStatus != 3 &&
-                                    result.ResultStatus != 1 &&
-                                    (result.ResultStatus != 2 || data.IsIncludeRejected)
+                                    result.ResultStatus != (int)ResultStatus.Rerun &&
+                                    result.ResultStatus != (int)ResultStatus.Verify &&
+                                    (result.ResultStatus != (int)ResultStatus.Reject || data.IsIncludeRejected)
                                     ).ToArray();
 
                         RunResults.repeatsResults(data, results);
@@ -391,7 +392,7 @@ namespace Rotor.Process.Analysis.ViewModel
 
         public Boolean CanRepeatTaskAnalyze()
         {
-            return SelectedTaskList.Where(o => o.Status == 1).Count() > 0;
+            return SelectedTaskList.Where(o => o.Status == (int)TasksLib.Process.DeviceTaskState.Complete).Count() > 0;
         }
 
         /// <summary>

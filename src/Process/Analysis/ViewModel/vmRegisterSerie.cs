@@ -153,7 +153,7 @@ namespace Rotor.Process.Analysis.ViewModel
             IDataProvider provider = new ROTOR_DB_dboDB().Provider;
             // Pending tasks are those whose DeviceTask has Status 1; only task methodics using
             // this lot are collected.
-            var subQuery = new Select(provider, DeviceTasksTable.IdColumn).From<DeviceTask>().Where(o => o.Status == 1);
+            var subQuery = new Select(provider, DeviceTasksTable.IdColumn).From<DeviceTask>().Where(o => o.Status == (int)TasksLib.Process.DeviceTaskState.Complete);
             var query = new Select(provider).From<DeviceTaskMethodic>().Where(DeviceTaskMethodicsTable.IdTaskColumn).In(subQuery).And(DeviceTaskMethodicsTable.IdSerieColumn).IsEqualTo(Entity.Id);
             var tasks = query.ToList<DeviceTaskMethodic>();
             if (tasks.Count > 0)
@@ -170,7 +170,7 @@ namespace Rotor.Process.Analysis.ViewModel
                    // handled twice.
                    var distinctQuery = new Select(provider) { Distinct = true };
                    distinctQuery.From<DeviceTaskMethodic>().InnerJoin(DataAccess.Entities.DatabaseInfo.cschema.DeviceTaskMethodicsDef.Id, DataAccess.Entities.DatabaseInfo.cschema.CalibrationTaskMethodicsDef.IdTaskMethodic)
-                   .Where(DeviceTaskMethodicsTable.IdColumnQualifiedName).In(new Select(provider , DeviceTaskMethodicsTable.IdColumnQualifiedName).From<DeviceTaskMethodic>().Where(DeviceTaskMethodicsTable.IdTaskColumn).In(new Select(provider, DeviceTasksTable.IdColumnQualifiedName).From<DeviceTask>().Where(o => o.Status == 1)).And(DeviceTaskMethodicsTable.IdSerieColumnQualifiedName).IsEqualTo(Entity.Id));
+                   .Where(DeviceTaskMethodicsTable.IdColumnQualifiedName).In(new Select(provider , DeviceTaskMethodicsTable.IdColumnQualifiedName).From<DeviceTaskMethodic>().Where(DeviceTaskMethodicsTable.IdTaskColumn).In(new Select(provider, DeviceTasksTable.IdColumnQualifiedName).From<DeviceTask>().Where(o => o.Status == (int)TasksLib.Process.DeviceTaskState.Complete)).And(DeviceTaskMethodicsTable.IdSerieColumnQualifiedName).IsEqualTo(Entity.Id));
                    var autoTasks = distinctQuery.ToList<DeviceTaskMethodic>();
 
                    var cnt = 0;

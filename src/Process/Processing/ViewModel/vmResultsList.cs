@@ -12,6 +12,7 @@ using Rotor.Helpers;
 using ControlLibrary.Popups;
 using DataAccess;
 using DataAccess.Entities;
+using DataAccess.Enums;
 using DataAccess.Providers;
 using Rotor.Process.Processing.Localization;
 using Rotor.Process.Processing.View;
@@ -341,7 +342,7 @@ namespace Rotor.Process.Processing.ViewModel
 			// resIds can hold duplicates across samples. The IN query returns each result once.
 			var results = new Select(new DataAccess.Entities.ROTOR_DB_dboDB().Provider).From<SampleResult>().Where(SampleResultsTable.IdColumn).In(resIds).ExecuteTypedList<SampleResult>();
 			foreach (SampleResult sampleResult in results) {
-                sampleResult.ResultStatus = 0;
+                sampleResult.ResultStatus = (int)ResultStatus.NotChecked;
                 sampleResult.Order.Status = 3;
                 sampleResult.Order.Save();
 				sampleResult.Save();
@@ -376,7 +377,7 @@ namespace Rotor.Process.Processing.ViewModel
 			}
             var results = SelectedTask.SampleResults.ToList();
 			foreach (SampleResult sampleResult in results) {
-                sampleResult.ResultStatus = 0;
+                sampleResult.ResultStatus = (int)ResultStatus.NotChecked;
                 sampleResult.Order.Status = 3;
                 sampleResult.Order.Save();
 				sampleResult.Save();
@@ -399,7 +400,7 @@ namespace Rotor.Process.Processing.ViewModel
 			// in the same way as in DeAuthorizeResults.
 			var results = new Select(new DataAccess.Entities.ROTOR_DB_dboDB().Provider).From<SampleResult>().Where(SampleResultsTable.IdColumn).IsEqualTo(SelectedOrder.IdResult).ExecuteTypedList<SampleResult>();
 			foreach (SampleResult sampleResult in results) {
-                sampleResult.ResultStatus = 0;
+                sampleResult.ResultStatus = (int)ResultStatus.NotChecked;
                 sampleResult.Order.Status = 3;
                 sampleResult.Order.Save();
 				sampleResult.Save();
