@@ -246,18 +246,18 @@ namespace Rotor.Process.Analysis.View
     {
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            viewDeviceTaskResults rez = VisualHelper.GetVisualParent<viewDeviceTaskResults>(container as Visual);
+            viewDeviceTaskResults view = VisualHelper.GetVisualParent<viewDeviceTaskResults>(container as Visual);
             // Outside a viewDeviceTaskResults no template is chosen and WPF falls back to its
             // default.
-            if (rez == null) return null;
+            if (view == null) return null;
             if (item is DetailedResult)
             {
-                return rez.Resources["viewDetailedResults"] as DataTemplate;
+                return view.Resources["viewDetailedResults"] as DataTemplate;
             }
             else if (item is RunResults)
-                return rez.Resources["viewResultList"] as DataTemplate;
+                return view.Resources["viewResultList"] as DataTemplate;
             else
-                return rez.Resources["viewGraphResult"] as DataTemplate;
+                return view.Resources["viewGraphResult"] as DataTemplate;
         }
     }
 }

@@ -259,8 +259,8 @@ namespace Rotor.Process.Analysis.ViewModel
         public void ViewOldResults()
         {
             // == ИСТОРИЯ АНАЛИЗОВ == //
-            vmOldSampleResultsDialog o = new vmOldSampleResultsDialog(SelectedResut.Prefix + SelectedResut.Number + SelectedResut.Suffix, SelectedResut.IdOrder);
-            PopupDialog.Show(o);
+            vmOldSampleResultsDialog dialog = new vmOldSampleResultsDialog(SelectedResut.Prefix + SelectedResut.Number + SelectedResut.Suffix, SelectedResut.IdOrder);
+            PopupDialog.Show(dialog);
 
         }
 

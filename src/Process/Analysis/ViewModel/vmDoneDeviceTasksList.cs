@@ -324,10 +324,10 @@ namespace Rotor.Process.Analysis.ViewModel
         Methodic filterMethodic = null;
         ReagentSerie filterSerie = null;
 
-        void vm_OnSelected(Methodic arg1, ReagentSerie arg2)
+        void vm_OnSelected(Methodic methodic, ReagentSerie serie)
         {
-            filterMethodic = arg1;
-            filterSerie = arg2;
+            filterMethodic = methodic;
+            filterSerie = serie;
                 // Choosing neither a method nor a series leaves series mode, so the query hook
                 // stops adding the join.
                 if (filterSerie == null && filterMethodic == null){
@@ -358,11 +358,11 @@ namespace Rotor.Process.Analysis.ViewModel
                     ProgressBarDialog.Show();
                     foreach (DeviceTask task in tasks)
                     {
-                        var results1 = DataAccess.Entities.SampleResult_ByTask.Find(cr => cr.IdTask == task.Id).ToList();
+                        var allResults = DataAccess.Entities.SampleResult_ByTask.Find(cr => cr.IdTask == task.Id).ToList();
 
                         // Results with status 3 or 1 are never re-analysed. Status 2 results are
                         // included only when the user asks to include rejected ones.
-                        var results = results1
+                        var results = allResults
                             .Where(result =>
                                     result.ResultStatus != (int)ResultStatus.Rerun &&
                                     result.ResultStatus != (int)ResultStatus.Verify &&
@@ -372,7 +372,7 @@ namespace Rotor.Process.Analysis.ViewModel
                         RunResults.repeatsResults(data, results);
                         RunResults.ApplyResultsChanges(results);
                         // Receives both the filtered results and the full list for the run.
-                        vmDeviceTaskResults.RepeatTaskAnalyze(data, task, results, results1);
+                        vmDeviceTaskResults.RepeatTaskAnalyze(data, task, results, allResults);
 
                         App.EventsManager.RefreshTaskList();
                     }

@@ -33,11 +33,11 @@ namespace Rotor.Process.Analysis.ViewModel
 
             DisplayName = SerieListRes.SerieList;
 
-            ItemsProvider<Methodic> mp = new ItemsProvider<Methodic>();
-            mp.SortDirection = ListSortDirection.Ascending;
-            mp.UntypedSortField = "ShortName";
+            ItemsProvider<Methodic> methodicProvider = new ItemsProvider<Methodic>();
+            methodicProvider.SortDirection = ListSortDirection.Ascending;
+            methodicProvider.UntypedSortField = "ShortName";
 
-            MethodicList = new VirtualizingCollection<Methodic>(mp);
+            MethodicList = new VirtualizingCollection<Methodic>(methodicProvider);
 
             ((ItemsProvider<ReagentSerie>)Entities.ItemsProvider).SearchExpression = (o => o.IdMethodic == selectedMethodicId);
         }
