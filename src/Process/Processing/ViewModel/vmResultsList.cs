@@ -542,19 +542,19 @@ namespace Rotor.Process.Processing.ViewModel
                 var provider = new ROTOR_DB_dboDB().Provider;
                 // Ids are longs from the reader, so the text is digits and commas only. A HashSet
                 // is never empty here, so the IN list always has at least one id.
-                StringBuilder query1 = new StringBuilder("UPDATE SampleResults set PrintsCount=PrintsCount+1 where id in (");
+                StringBuilder updateSql = new StringBuilder("UPDATE SampleResults set PrintsCount=PrintsCount+1 where id in (");
 
                 bool first = true;
                 foreach (long resId in report.Value)
                 {
                     if (first)
-                    { query1.AppendFormat("{0}", resId); first = false; }
+                    { updateSql.AppendFormat("{0}", resId); first = false; }
                     else
-                        query1.AppendFormat(",{0}", resId);
+                        updateSql.AppendFormat(",{0}", resId);
                 }
-                query1.AppendFormat(")");
+                updateSql.AppendFormat(")");
 
-                QueryCommand updateQuery = new QueryCommand(query1.ToString(), provider);
+                QueryCommand updateQuery = new QueryCommand(updateSql.ToString(), provider);
                 provider.ExecuteQuery(updateQuery);
 			}
 		}

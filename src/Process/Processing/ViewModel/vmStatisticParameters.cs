@@ -276,10 +276,10 @@ namespace Rotor.Process.Processing.ViewModel {
         /// <summary>
         /// Callers pass only non-empty selections.
         /// </summary>
-        private static IEnumerable<long> getSelectedIds<T>(IEnumerable<T> ids) where T : IId {
+        private static IEnumerable<long> getSelectedIds<T>(IEnumerable<T> items) where T : IId {
             var idsList = new List<long>();
-            foreach (var oldItem in ids)
-                idsList.Add(oldItem.Id);
+            foreach (var item in items)
+                idsList.Add(item.Id);
 
             return idsList;
         }

@@ -48,16 +48,16 @@ namespace Rotor.Process.Processing.ViewModel
 			sb.AppendFormat(" AND {0} IN (", column);
 			// The flag is true only before the first item is written, so only that item is written
 			// without a leading comma.
-			bool notFirst = true;
-			foreach (var dc in parameters)
+			bool first = true;
+			foreach (var item in parameters)
 			{
 				// The value is added first and then named by the list count, so every placeholder
 				// matches its 1-based position in the values array passed to the query.
-				values.Add(dc.ToString());
+				values.Add(item.ToString());
 				var name = "@" + values.Count;
-				if (notFirst)
+				if (first)
 				{
-					notFirst = false;
+					first = false;
 					sb.Append(name);
 				}
 				else
@@ -116,24 +116,24 @@ namespace Rotor.Process.Processing.ViewModel
 		/// </summary>
 		static string publishParameters<T>(System.Collections.Generic.ICollection<T> param2publish) where T : IName
 		{
-			var param = new StringBuilder();
+			var names = new StringBuilder();
 			if (param2publish.Count > 0)
 			{
-				bool first = false;
-				foreach (var device in param2publish)
+				bool anyWritten = false;
+				foreach (var item in param2publish)
 				{
-					if (!first)
+					if (!anyWritten)
 					{
-						first = true;
-						param.Append(device.Name);
+						anyWritten = true;
+						names.Append(item.Name);
 					}
 					else
 					{
-						param.AppendFormat(", {0}", device.Name);
+						names.AppendFormat(", {0}", item.Name);
 					}
 				}
 			}
-			return param.ToString();
+			return names.ToString();
 		}
 
 		public void DoReport()
