@@ -259,8 +259,8 @@ namespace Rotor.Process.Analysis.ViewModel
         public void ViewOldResults()
         {
             // == ИСТОРИЯ АНАЛИЗОВ == //
-            vmOldSampleResultsDialog o = new vmOldSampleResultsDialog(SelectedResut.Prefix + SelectedResut.Number + SelectedResut.Suffix, SelectedResut.IdOrder);
-            PopupDialog.Show(o);
+            vmOldSampleResultsDialog dialog = new vmOldSampleResultsDialog(SelectedResut.Prefix + SelectedResut.Number + SelectedResut.Suffix, SelectedResut.IdOrder);
+            PopupDialog.Show(dialog);
 
         }
 
@@ -359,8 +359,7 @@ namespace Rotor.Process.Analysis.ViewModel
 
             foreach (SampleResult_ByTask result in ResultList)
             {
-                SampleResult_ByTask sResult = result;
-                SampleResult samplresult = results.FirstOrDefault(o => o.Id == sResult.Id);
+                SampleResult samplresult = results.FirstOrDefault(o => o.Id == result.Id);
                 if ((samplresult != null) && (result.ResultStatus == (int)result.NewStatus))
                 {
                     result.ResultStatus = samplresult.ResultStatus;

@@ -15,6 +15,7 @@ using CommonLib;
 using DeviceHighDriverLib.Helpers;
 
 using DataAccess.Entities;
+using DataAccess.Enums;
 using DataAccess.Entities.Queries;
 using DataAccess.Providers;
 using Rotor.Process.Analysis.Localization;
@@ -323,10 +324,10 @@ namespace Rotor.Process.Analysis.ViewModel
         Methodic filterMethodic = null;
         ReagentSerie filterSerie = null;
 
-        void vm_OnSelected(Methodic arg1, ReagentSerie arg2)
+        void vm_OnSelected(Methodic methodic, ReagentSerie serie)
         {
-            filterMethodic = arg1;
-            filterSerie = arg2;
+            filterMethodic = methodic;
+            filterSerie = serie;
                 // Choosing neither a method nor a series leaves series mode, so the query hook
                 // stops adding the join.
                 if (filterSerie == null && filterMethodic == null){
@@ -344,7 +345,7 @@ namespace Rotor.Process.Analysis.ViewModel
         /// </summary>
         public void RepeatTaskAnalyze()
         {
-            var tasks = SelectedTaskList.Where(o => o.Status == 1).ToList();
+            var tasks = SelectedTaskList.Where(o => o.Status == (int)TasksLib.Process.DeviceTaskState.Complete).ToList();
             if (tasks.Count == 0)
                 return;
 
@@ -357,21 +358,21 @@ namespace Rotor.Process.Analysis.ViewModel
                     ProgressBarDialog.Show();
                     foreach (DeviceTask task in tasks)
                     {
-                        var results1 = DataAccess.Entities.SampleResult_ByTask.Find(cr => cr.IdTask == task.Id).ToList();
+                        var allResults = DataAccess.Entities.SampleResult_ByTask.Find(cr => cr.IdTask == task.Id).ToList();
 
                         // Results with status 3 or 1 are never re-analysed. Status 2 results are
                         // included only when the user asks to include rejected ones.
-                        var results = results1
+                        var results = allResults
                             .Where(result =>
-                                    result.ResultStatus != 3 &&
-                                    result.ResultStatus != 1 &&
-                                    (result.ResultStatus != 2 || data.IsIncludeRejected)
+                                    result.ResultStatus != (int)ResultStatus.Rerun &&
+                                    result.ResultStatus != (int)ResultStatus.Verify &&
+                                    (result.ResultStatus != (int)ResultStatus.Reject || data.IsIncludeRejected)
                                     ).ToArray();
 
                         RunResults.repeatsResults(data, results);
                         RunResults.ApplyResultsChanges(results);
                         // Receives both the filtered results and the full list for the run.
-                        vmDeviceTaskResults.RepeatTaskAnalyze(data, task, results, results1);
+                        vmDeviceTaskResults.RepeatTaskAnalyze(data, task, results, allResults);
 
                         App.EventsManager.RefreshTaskList();
                     }
@@ -391,7 +392,7 @@ namespace Rotor.Process.Analysis.ViewModel
 
         public Boolean CanRepeatTaskAnalyze()
         {
-            return SelectedTaskList.Where(o => o.Status == 1).Count() > 0;
+            return SelectedTaskList.Where(o => o.Status == (int)TasksLib.Process.DeviceTaskState.Complete).Count() > 0;
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ using Rotor.Helpers;
 using ControlLibrary.Popups;
 using DataAccess;
 using DataAccess.Entities;
+using DataAccess.Enums;
 using DataAccess.Providers;
 using Rotor.Process.Processing.Localization;
 using Rotor.Process.Processing.View;
@@ -341,7 +342,7 @@ namespace Rotor.Process.Processing.ViewModel
 			// resIds can hold duplicates across samples. The IN query returns each result once.
 			var results = new Select(new DataAccess.Entities.ROTOR_DB_dboDB().Provider).From<SampleResult>().Where(SampleResultsTable.IdColumn).In(resIds).ExecuteTypedList<SampleResult>();
 			foreach (SampleResult sampleResult in results) {
-                sampleResult.ResultStatus = 0;
+                sampleResult.ResultStatus = (int)ResultStatus.NotChecked;
                 sampleResult.Order.Status = 3;
                 sampleResult.Order.Save();
 				sampleResult.Save();
@@ -376,7 +377,7 @@ namespace Rotor.Process.Processing.ViewModel
 			}
             var results = SelectedTask.SampleResults.ToList();
 			foreach (SampleResult sampleResult in results) {
-                sampleResult.ResultStatus = 0;
+                sampleResult.ResultStatus = (int)ResultStatus.NotChecked;
                 sampleResult.Order.Status = 3;
                 sampleResult.Order.Save();
 				sampleResult.Save();
@@ -399,7 +400,7 @@ namespace Rotor.Process.Processing.ViewModel
 			// in the same way as in DeAuthorizeResults.
 			var results = new Select(new DataAccess.Entities.ROTOR_DB_dboDB().Provider).From<SampleResult>().Where(SampleResultsTable.IdColumn).IsEqualTo(SelectedOrder.IdResult).ExecuteTypedList<SampleResult>();
 			foreach (SampleResult sampleResult in results) {
-                sampleResult.ResultStatus = 0;
+                sampleResult.ResultStatus = (int)ResultStatus.NotChecked;
                 sampleResult.Order.Status = 3;
                 sampleResult.Order.Save();
 				sampleResult.Save();
@@ -541,19 +542,19 @@ namespace Rotor.Process.Processing.ViewModel
                 var provider = new ROTOR_DB_dboDB().Provider;
                 // Ids are longs from the reader, so the text is digits and commas only. A HashSet
                 // is never empty here, so the IN list always has at least one id.
-                StringBuilder query1 = new StringBuilder("UPDATE SampleResults set PrintsCount=PrintsCount+1 where id in (");
+                StringBuilder updateSql = new StringBuilder("UPDATE SampleResults set PrintsCount=PrintsCount+1 where id in (");
 
                 bool first = true;
                 foreach (long resId in report.Value)
                 {
                     if (first)
-                    { query1.AppendFormat("{0}", resId); first = false; }
+                    { updateSql.AppendFormat("{0}", resId); first = false; }
                     else
-                        query1.AppendFormat(",{0}", resId);
+                        updateSql.AppendFormat(",{0}", resId);
                 }
-                query1.AppendFormat(")");
+                updateSql.AppendFormat(")");
 
-                QueryCommand updateQuery = new QueryCommand(query1.ToString(), provider);
+                QueryCommand updateQuery = new QueryCommand(updateSql.ToString(), provider);
                 provider.ExecuteQuery(updateQuery);
 			}
 		}
