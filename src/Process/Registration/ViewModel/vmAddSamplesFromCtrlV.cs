@@ -93,7 +93,7 @@ namespace Rotor.Process.Registration.ViewModel
                                 // The progress dialog opens at the index of the current sample out
                                 // of the total count, then advances by one for each sample after
                                 // that.
-                                ProgressBarDialog.Show(newSamples.IndexOf(edit_sample), (double)newSamples.Count);
+                                ProgressBarDialog.Show(newSamples.IndexOf(edit_sample), newSamples.Count);
                                 continue;
                             }
                             if (oldAnswer == MessageDialogResult.Cancel)

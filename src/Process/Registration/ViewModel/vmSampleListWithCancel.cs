@@ -176,7 +176,7 @@ namespace Rotor.Process.Registration.ViewModel
             foreach (var sampleorder in orders)
             {
                 // Находим образец
-                var sample = Samples[Samples.IndexOf((T)(object)sampleorder.Sample)];
+                var sample = Samples[Samples.IndexOf((T)sampleorder.Sample)];
 
                 // Ищем методику
                 bool found = false;
@@ -220,18 +220,18 @@ namespace Rotor.Process.Registration.ViewModel
             // negative temporary id, which is written to both the wrapper and the entity.
             if (sample.Id == 0)
             {
-                Samples.Add((T)(object)sample.Entity);
+                Samples.Add((T)sample.Entity);
                 sample.Entity.Id = sample.Id = nextSampleId--;
             }
             // Назначения присоединяются в сервисе - нужно добавить из ответа сервиса
             if (sample.SampleOrders != null) 
             {
-                ((T)(object)sample.Entity).Orders.Clear();
+                ((T)sample.Entity).Orders.Clear();
                 // Orders are replaced entirely with the service's copy; a missing task methodic id
                 // is stored as -1.
                 foreach (var smorder in sample.SampleOrders)
                 {
-                    ((T)(object)sample.Entity).Orders.Add(new SampleMethodic()
+                    ((T)sample.Entity).Orders.Add(new SampleMethodic()
                         {
                             Code = smorder.Methodic.Code,
                             IdTaskMethodic = smorder.IdTaskMethodic ?? -1,
