@@ -112,15 +112,15 @@ namespace Rotor.Process.Registration.View
 
         private void SortableDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var x = (DataGrid)sender;
+            var dataGrid = (DataGrid)sender;
             // Scrolls only for selection changes made in code while the grid lacks focus; a click
             // inside the grid already shows its row.
-            if (!x.IsFocused && (e.AddedItems.Count > 0))
+            if (!dataGrid.IsFocused && (e.AddedItems.Count > 0))
             {
                 // Forces layout first so a newly added row has a container that ScrollIntoView can
                 // reach.
-                x.UpdateLayout();
-                x.ScrollIntoView(e.AddedItems[0]);
+                dataGrid.UpdateLayout();
+                dataGrid.ScrollIntoView(e.AddedItems[0]);
             }
         }
 

@@ -41,7 +41,7 @@ namespace Rotor.Process.Registration.ViewModel
         /// Returns a bool that decides whether ExportSamplesToFile goes ahead.
         /// </summary>
         bool DoBeforeExportSamples();
-        void EditPatient(Patient parameter);
+        void EditPatient(Patient patient);
     }
 
 }

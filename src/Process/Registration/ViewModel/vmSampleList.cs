@@ -163,16 +163,16 @@ namespace Rotor.Process.Registration.ViewModel
         protected override Dictionary<Sample_Patient, IList<SampleMethodic>> GetSelectedSamplesMethodics()
         {
             SampleMethodicsProvider prv = new SampleMethodicsProvider();
-            Dictionary<Sample_Patient, IList<SampleMethodic>> d = new Dictionary<Sample_Patient, IList<SampleMethodic>>();
+            Dictionary<Sample_Patient, IList<SampleMethodic>> result = new Dictionary<Sample_Patient, IList<SampleMethodic>>();
             foreach (Sample_Patient item in SelectedSamples)
             {
                 // The lambda captures the loop variable; with C# 5 foreach semantics each pass
                 // gets its own item, and FetchAll runs immediately, so each entry holds its own
                 // sample's tests.
                 prv.SearchExpression = o => o.IdSample == item.Id;
-                d.Add(item, prv.FetchAll());
+                result.Add(item, prv.FetchAll());
             }
-            return d;
+            return result;
         }
 
         protected override void OrdersCreated(ICollection<SampleOrder> orders)

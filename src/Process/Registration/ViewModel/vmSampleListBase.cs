@@ -397,11 +397,11 @@ namespace Rotor.Process.Registration.ViewModel {
         }
 
         protected void sampleRegistration_PreviewSampleSaved(SampleWS obj, CancelMessageEventArgs e) {
-            var duplickate = obj.Number != obj.Entity.Number || obj.Prefix != obj.Entity.Prefix || obj.Suffix != obj.Entity.Suffix;
+            var identifierChanged = obj.Number != obj.Entity.Number || obj.Prefix != obj.Entity.Prefix || obj.Suffix != obj.Entity.Suffix;
             // Only a changed prefix, number or suffix triggers the duplicate check, so resaving a
             // sample with its own identifier is never rejected as a duplicate of itself. A sample
             // with no creation date yet is checked against today.
-            if (duplickate)
+            if (identifierChanged)
                 CheckupExistence(new SampleValidateInfo(obj.Prefix, obj.Number, obj.Suffix, obj.CreatedOn.Equals(DateTime.MinValue)?DateTime.Today:obj.CreatedOn, obj.Id, e));
         }
 

@@ -255,12 +255,12 @@ namespace Rotor.Process.Registration.ViewModel
         protected override void DoDeleteOrders(ICollection<SampleMethodic> orders)
         {
             // Удалить назначения
-            foreach (var x in orders.ToList())
+            foreach (var order in orders.ToList())
             {
                 // Iterating over a ToList copy allows removal when orders is one of the
                 // collections being changed.
-                SelectedSample.Orders.Remove(x);
-                SampleMethodics.Remove(x);
+                SelectedSample.Orders.Remove(order);
+                SampleMethodics.Remove(order);
             }
         }
 

@@ -16,7 +16,7 @@ namespace Rotor.Process.Registration.ViewModel
 			// The caller's query is reused as the IN subquery, so its select list is narrowed to
 			// the sample id for this run. The original list is put back once the outer query has
 			// run.
-			var filterString = sampleQuery.SelectColumnList; // сохраняем выборку для дальнейшей передачи её в запрос данных
+			var selectColumnList = sampleQuery.SelectColumnList; // сохраняем выборку для дальнейшей передачи её в запрос данных
 			
 			sampleQuery.SelectColumnList = new []{ DataAccess.Entities.Sample_PatientTable.IdColumnQualifiedName };
 
@@ -29,7 +29,7 @@ namespace Rotor.Process.Registration.ViewModel
 
 			var rowsReader = q.ExecuteReader();
 
-			sampleQuery.SelectColumnList = filterString; // восстанавливаем выборку
+			sampleQuery.SelectColumnList = selectColumnList; // восстанавливаем выборку
 
 			var tblSource = new dsSamplesMatrix();
 			// Disposing the reader also closes its connection.
