@@ -617,7 +617,7 @@ namespace Rotor
             Dispatcher.UnhandledException += Dispatcher_UnhandledException;
             InitIdControl();
            
-            var b = Biomaterial.SingleOrDefault(o => o.SystemType == 1);
+            var b = Biomaterial.SingleOrDefault(o => o.SystemType == (int)BiomaterialType.Simple);
 
             if (b == null)
             {
@@ -774,7 +774,7 @@ namespace Rotor
                                                  typeof(vmSampleRegistration),
                                                  () =>
                                                      {
-                                                         if (!Methodic.Exists(o => o.Status == 1 || o.Status == 2))
+                                                         if (!Methodic.Exists(o => o.Status == (int)MethodicStatus.Active || o.Status == (int)MethodicStatus.Blocked))
                                                          {
                                                              Helpers.Shugar.ShowInfoMessage(Rotor.Properties.Resources.NotActiveMethodics);
                                                              return null;
@@ -1055,7 +1055,7 @@ namespace Rotor
 					var model = DeviceModel.SingleOrDefault(o => o.Name == rotorDeviceModel.Name);
                     if (model != null)
                     {
-						if (Device.SingleOrDefault(o => o.IdModel == model.Id && o.Status == 1) != null)
+						if (Device.SingleOrDefault(o => o.IdModel == model.Id && o.Status == (int)DeviceStatus.Worked) != null)
                         {
                             SetupDeviceModel(d);
                             InitDeviceModelEvents(d);
