@@ -457,10 +457,10 @@ namespace Rotor.ASTM
         MethodicDescriptionLib.ColorList colorList = new MethodicDescriptionLib.ColorList();
 
         ApplicationLogger.Debug("deviceTaskOrderRecord.Methodics.Count = {0}", deviceTaskOrderRecord.Methodics.Count);
-        foreach (var methodics in deviceTaskOrderRecord.Methodics)
+        foreach (var methodicOrder in deviceTaskOrderRecord.Methodics)
         {
-          var serieNum = methodics[AstmMethodicOrderRecordFields.ReagentCode];
-          var methodicCode = methodics[AstmMethodicOrderRecordFields.TestIndex];
+          var serieNum = methodicOrder[AstmMethodicOrderRecordFields.ReagentCode];
+          var methodicCode = methodicOrder[AstmMethodicOrderRecordFields.TestIndex];
           ApplicationLogger.Debug("serieNum = {0}", serieNum);
           ApplicationLogger.Debug("methodicCode = {0}", methodicCode);
           Methodic methodic;
@@ -524,7 +524,7 @@ namespace Rotor.ASTM
             // per record, so methodics in one task get successive colours.
             deviceTaskMethodic.Color = colorList.GetNextBackground().Key.ToString();
             deviceTaskMethodic.Save();
-            foreach (var patientOrder in methodics.AstmPatientRecords)
+            foreach (var patientOrder in methodicOrder.AstmPatientRecords)
             {
               Patient patient = null;
               var patientIdentifier = patientOrder[AstmPatientRecordFields.ReferenceIdentifier];
@@ -569,9 +569,9 @@ namespace Rotor.ASTM
                   patient.Save();
                 }
               }
-              foreach (var patientOrderOrder in patientOrder.Orders)
+              foreach (var orderRecord in patientOrder.Orders)
               {
-                var authNumber = patientOrderOrder[AstmOrderRecordFields.SampleID];
+                var authNumber = orderRecord[AstmOrderRecordFields.SampleID];
                 if (!String.IsNullOrEmpty(authNumber))
                 {
                   var authNumbers = authNumber.Split('^');
@@ -587,7 +587,7 @@ namespace Rotor.ASTM
                       var reagent = methodic.Reagents.FirstOrDefault(o => (o.Designation == sampleId) || (o.Name == sampleId));
                       if (reagent != null)
                       {
-                        var repeatNum = patientOrderOrder[AstmOrderRecordFields.InstrumentSection_2];
+                        var repeatNum = orderRecord[AstmOrderRecordFields.InstrumentSection_2];
                         int pos = 0;
                         // A position row is only saved when the repeat field parses as an integer;
                         // otherwise the reagent or sample is loaded without a place in the task.
@@ -611,11 +611,11 @@ namespace Rotor.ASTM
                     {
                       string localPrefix, localSuffix, localNumber;
                       SplitSampleId(sampleId, out localPrefix, out localSuffix, out localNumber);
-                      var samplingDate = AstmDriver.ConvertDateFromAstmFormat(patientOrderOrder[AstmOrderRecordFields.SpecimenCollectionDateAndTime]);
+                      var samplingDate = AstmDriver.ConvertDateFromAstmFormat(orderRecord[AstmOrderRecordFields.SpecimenCollectionDateAndTime]);
                       var sample = FindOrCreateSample(localPrefix, localSuffix, localNumber, samplingDate);
                       if (sample.IsNew())
                       {
-                        var biomaterialCode = patientOrderOrder[AstmOrderRecordFields.SpecimenDescriptor];
+                        var biomaterialCode = orderRecord[AstmOrderRecordFields.SpecimenDescriptor];
                         var biomaterial = Biomaterial.SingleOrDefault(o => o.Code == biomaterialCode);
                         if (biomaterial != null)
                         {
@@ -632,8 +632,8 @@ namespace Rotor.ASTM
                         {
                           sample.SamplingDate = samplingDate.Value;
                         }
-                        sample.SenderInfo = patientOrderOrder[AstmOrderRecordFields.SpecimenCollectorID];
-                        sample.SenderOrganization = patientOrderOrder[AstmOrderRecordFields.SpecimenReceivedDateAndTime];
+                        sample.SenderInfo = orderRecord[AstmOrderRecordFields.SpecimenCollectorID];
+                        sample.SenderOrganization = orderRecord[AstmOrderRecordFields.SpecimenReceivedDateAndTime];
                         if (patient != null)
                         {
                           sample.IdPatient = patient.Id;
@@ -644,7 +644,7 @@ namespace Rotor.ASTM
                         patient = sample.Patient;
                       }
                       sample.Save();
-                      var sampleOrderOrderedDate = AstmDriver.ConvertDateFromAstmFormat(patientOrderOrder[AstmOrderRecordFields.OrderDateAndTime]);
+                      var sampleOrderOrderedDate = AstmDriver.ConvertDateFromAstmFormat(orderRecord[AstmOrderRecordFields.OrderDateAndTime]);
                       // An order with the same methodic, sample and ordered date is skipped, so a
                       // resent work list does not create duplicate orders; without an ordered date
                       // no duplicate check is made.
@@ -674,7 +674,7 @@ namespace Rotor.ASTM
                         IdSample = sample.Id,
                         IdTaskMethodic = deviceTaskMethodic.Id,
                         Status = (int)OrderStatus.Accepted,
-                        LisUserField = patientOrderOrder[AstmOrderRecordFields.DemoOrderFacility]
+                        LisUserField = orderRecord[AstmOrderRecordFields.DemoOrderFacility]
                       };
 
                       if (sampleOrderOrderedDate.HasValue)
@@ -682,7 +682,7 @@ namespace Rotor.ASTM
                         sampleOrder.CreatedOn = sampleOrderOrderedDate.Value;
                       }
                       sampleOrder.Save();
-                      var repeatNum = patientOrderOrder[AstmOrderRecordFields.InstrumentSection_2];
+                      var repeatNum = orderRecord[AstmOrderRecordFields.InstrumentSection_2];
                       int pos;
                       if (!string.IsNullOrEmpty(repeatNum) && Int32.TryParse(repeatNum, out pos))
                       {
@@ -846,18 +846,18 @@ namespace Rotor.ASTM
               ApplicationLogger.Debug("Patient with LIS identifier {0} not found", patientLisIdentifier);
             }
           }
-          foreach (var patientOrderOrder in patientOrder.Orders)
+          foreach (var orderRecord in patientOrder.Orders)
           {
-            var sampleId = patientOrderOrder[AstmOrderRecordFields.SampleID];
+            var sampleId = orderRecord[AstmOrderRecordFields.SampleID];
             if (!string.IsNullOrEmpty(sampleId))
             {
               string lPrefix, lSuffix, lNumber;
               SplitSampleId(sampleId, out lPrefix, out lSuffix, out lNumber);
-              var samplingDate = AstmDriver.ConvertDateFromAstmFormat(patientOrderOrder[AstmOrderRecordFields.SpecimenCollectionDateAndTime]);
+              var samplingDate = AstmDriver.ConvertDateFromAstmFormat(orderRecord[AstmOrderRecordFields.SpecimenCollectionDateAndTime]);
               var sample = FindOrCreateSample(lPrefix, lSuffix, lNumber, samplingDate);
               if (sample.IsNew())
               {
-                var biomaterialCode = patientOrderOrder[AstmOrderRecordFields.SpecimenDescriptor];
+                var biomaterialCode = orderRecord[AstmOrderRecordFields.SpecimenDescriptor];
                 var biomaterial = Biomaterial.SingleOrDefault(o => o.Code == biomaterialCode);
                 if (biomaterial != null)
                 {
@@ -874,8 +874,8 @@ namespace Rotor.ASTM
                 {
                   sample.SamplingDate = samplingDate.Value;
                 }
-                sample.SenderInfo = patientOrderOrder[AstmOrderRecordFields.SpecimenCollectorID];
-                sample.SenderOrganization = patientOrderOrder[AstmOrderRecordFields.SpecimenReceivedDateAndTime];
+                sample.SenderInfo = orderRecord[AstmOrderRecordFields.SpecimenCollectorID];
+                sample.SenderOrganization = orderRecord[AstmOrderRecordFields.SpecimenReceivedDateAndTime];
               }
               else if (patient == null)
               {
@@ -890,8 +890,8 @@ namespace Rotor.ASTM
               }
               sample.IdPatient = patient.Id;
               sample.Save();
-              var testCode = patientOrderOrder.TestCode;
-              var orderedDate = AstmDriver.ConvertDateFromAstmFormat(patientOrderOrder[AstmOrderRecordFields.OrderDateAndTime]);
+              var testCode = orderRecord.TestCode;
+              var orderedDate = AstmDriver.ConvertDateFromAstmFormat(orderRecord[AstmOrderRecordFields.OrderDateAndTime]);
               var methodic = Methodic.SingleOrDefault(o => o.Code == testCode);
               if (methodic != null)
               {
@@ -919,7 +919,7 @@ namespace Rotor.ASTM
                   IdMethodic = methodic.Id,
                   IdSample = sample.Id,
                   Status = (int)OrderStatus.Accepted,
-                  LisUserField = patientOrderOrder[AstmOrderRecordFields.DemoOrderFacility]
+                  LisUserField = orderRecord[AstmOrderRecordFields.DemoOrderFacility]
                 };
                 if (orderedDate.HasValue)
                 {
@@ -1291,32 +1291,32 @@ namespace Rotor.ASTM
           // Collects every order on the found sample, then returns from the first one the query
           // yields, so a sample with several orders answers with a single methodic only; which one
           // comes first depends on the query's row order.
-          var Order = new SubSonic.Query.Select(new DataAccess.Entities.ROTOR_DB_dboDB().Provider).From<SampleOrder>()
+          var orders = new SubSonic.Query.Select(new DataAccess.Entities.ROTOR_DB_dboDB().Provider).From<SampleOrder>()
                   .InnerJoin<Sample>(SampleOrdersTable.IdSampleColumn, SamplesTable.IdColumn)
                   .Where(SamplesTable.TableName + "." + SamplesTable.IdColumn).IsEqualTo(sample.Id)
                   .ToList<SampleOrder>();
-          if (Order.Count > 0)
+          if (orders.Count > 0)
           {
-            foreach (var orders in Order)
+            foreach (var order in orders)
             {
               // A processed order with a successful result is sent with its test values; a
               // processed order without one, or an order in any other status, is sent as a bare
               // order with no test results.
-              if (orders.Status == (int)OrderStatus.Processed)
+              if (order.Status == (int)OrderStatus.Processed)
               {
-                var result = orders.SampleResults.FirstOrDefault(o => o.ResultStatus == (int)ResultStatus.Successful);
+                var result = order.SampleResults.FirstOrDefault(o => o.ResultStatus == (int)ResultStatus.Successful);
                 if (result != null)
                 {
                   return MakePatientResultsInfo(result, SendResultsFlags.None);
                 }
                 else
                 {
-                  return MakePatientResultsInfo(orders);
+                  return MakePatientResultsInfo(order);
                 }
               }
               else
               {
-                return MakePatientResultsInfo(orders);
+                return MakePatientResultsInfo(order);
               }
             }
           }
