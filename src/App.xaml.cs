@@ -617,15 +617,15 @@ namespace Rotor
             Dispatcher.UnhandledException += Dispatcher_UnhandledException;
             InitIdControl();
            
-            var b = Biomaterial.SingleOrDefault(o => o.SystemType == (int)BiomaterialType.Simple);
+            var biomaterial = Biomaterial.SingleOrDefault(o => o.SystemType == (int)BiomaterialType.Simple);
 
-            if (b == null)
+            if (biomaterial == null)
             {
                 Sample.DefaultIdBiomaterial = -1;
             }
             else
             {
-                Sample.DefaultIdBiomaterial = b.Id;
+                Sample.DefaultIdBiomaterial = biomaterial.Id;
 
             }
 
