@@ -144,7 +144,7 @@ namespace Rotor.Process.Admin.DataBaseArchiver
                        .Or(DatabaseInfo.cschema.ReagentSeriesDef.Status).IsEqualTo((int)DataAccess.Enums.ReagentSerieStatus.IsEvaluating)
                        .CloseExpression();
                 
-                bool isCalibrationTasksArchived = false;
+                bool keepCalibrationTasks = false;
                 // The list is kept in a static field so the ShowCalibrationTasks callback of the
                 // dialog can show it.
                 calibrationTasks = calibrationTasksToArchiveQuery.ToList<DeviceTask>();
@@ -174,7 +174,7 @@ namespace Rotor.Process.Admin.DataBaseArchiver
                         // selection.
                         if (result == MessageDialogResult.No)
                         {
-                            isCalibrationTasksArchived = true;
+                            keepCalibrationTasks = true;
                         }
                     }
                     finally
@@ -193,7 +193,7 @@ namespace Rotor.Process.Admin.DataBaseArchiver
                        .Where(DatabaseInfo.cschema.DeviceTasksDef.CreatedOn).IsLessThanOrEqualTo(tillThisDate)
                        .And(DatabaseInfo.cschema.DeviceTasksDef.Id).NotIn(calibrationTasksQuery) ;
                 
-                if (isCalibrationTasksArchived)
+                if (keepCalibrationTasks)
                 {
                     // This repeats the conditions of calibrationTasksToArchiveQuery as a subquery,
                     // so the tasks shown to the user are the ones removed from the selection.
@@ -321,10 +321,10 @@ namespace Rotor.Process.Admin.DataBaseArchiver
             // time.
             if (calibrationTasks != null)
             {
-                PopupDialog p = PopupDialog.Create(new vmCalibrationTasks(calibrationTasks));
-                p.Width = 640;
-                p.Height = 480;
-                p.ShowDialog();
+                PopupDialog dialog = PopupDialog.Create(new vmCalibrationTasks(calibrationTasks));
+                dialog.Width = 640;
+                dialog.Height = 480;
+                dialog.ShowDialog();
             }
         }
 
