@@ -446,7 +446,7 @@ namespace Rotor.Process.Admin.ViewModel
                             // Biomaterials.
                             using (ZipInputStream methodicsUnzipStream = new ZipInputStream(unzipStream) { IsStreamOwner = false })
                             {
-                                bool monitorValuesFolderChanged = false;
+                                bool methodicsEntryChanged = false;
                                 while ((entry = methodicsUnzipStream.GetNextEntry()) != null)
                                 {
                                     var newMethodic = PreLoadXml<MethodicDescription>(methodicsUnzipStream);
@@ -458,11 +458,11 @@ namespace Rotor.Process.Admin.ViewModel
                                         continue;
                                     }
                                     newMethodic.Version = entry.Crc;
-                                    if (monitorValuesFolderChanged == false)
+                                    if (methodicsEntryChanged == false)
                                     {
                                         if (TryToSelectMethodicLanguage(newMethodic) == false)
                                             return false;
-                                        monitorValuesFolderChanged = true;
+                                        methodicsEntryChanged = true;
                                     }
                                     Methodic oldMethodic = Methodic.SingleOrDefault(o => o.Id == newMethodic.Id);
                                     if (oldMethodic == null || oldMethodic.Version != entry.Crc)
@@ -2246,10 +2246,10 @@ namespace Rotor.Process.Admin.ViewModel
                         .Where(MatrixClauseColumnsTable.IdMatrixSourceColumn).In(new Select
                             (provider, MatrixSourcesTable.IdColumn).From<MatrixSource>()
                             .Where(MatrixSourcesTable.IdMatrixColumn).In(matrices)).ToList<MatrixClauseColumn>();
-                var itp = clauses
+                var positiveThresholdIds = clauses
                     .Where(o => o.IdPositiveThreasholdValue != null)
                     .Select(o => (long)o.IdPositiveThreasholdValue).ToList();
-                var itn = new Select(provider, MatrixClauseColumnsTable.IdNegativeThreasholdValueColumn)
+                var negativeThresholdIds = new Select(provider, MatrixClauseColumnsTable.IdNegativeThreasholdValueColumn)
                         .From<MatrixClauseColumn>()
                         .Where(MatrixClauseColumnsTable.IdMatrixSourceColumn).In(new Select
                             (provider, MatrixSourcesTable.IdColumn).From<MatrixSource>()
@@ -2263,17 +2263,17 @@ namespace Rotor.Process.Admin.ViewModel
                         .Where(MatrixSourcesTable.IdMatrixColumn).In(matrices)).Execute();
 
                 new Delete<MatrixClauseColumnThreasholdValue>(provider)
-                    .Where(MatrixClauseColumnThreasholdValuesTable.IdColumn).In(itp.Concat(itn)).Execute();
+                    .Where(MatrixClauseColumnThreasholdValuesTable.IdColumn).In(positiveThresholdIds.Concat(negativeThresholdIds)).Execute();
 
-                if (itp.Count > 0)
+                if (positiveThresholdIds.Count > 0)
                 {
                     new Delete<MatrixClauseColumnThreasholdValue>(provider)
-                    .Where(MatrixClauseColumnThreasholdValuesTable.IdColumn).In(itp).Execute();
+                    .Where(MatrixClauseColumnThreasholdValuesTable.IdColumn).In(positiveThresholdIds).Execute();
                 }
-                if (itn.Count > 0)
+                if (negativeThresholdIds.Count > 0)
                 {
                     new Delete<MatrixClauseColumnThreasholdValue>(provider)
-                    .Where(MatrixClauseColumnThreasholdValuesTable.IdColumn).In(itn).Execute();
+                    .Where(MatrixClauseColumnThreasholdValuesTable.IdColumn).In(negativeThresholdIds).Execute();
                 }
 
                 new Delete<MatrixResultColumn>(provider)
