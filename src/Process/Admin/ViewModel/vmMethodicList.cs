@@ -349,8 +349,7 @@ namespace Rotor.Process.Admin.ViewModel
         private static T PreLoadXml<T>(Stream archive)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(T));
-            T pInfo = (T)serializer.Deserialize(archive);
-            return pInfo;
+            return (T)serializer.Deserialize(archive);
         }
 
         /// <summary>
