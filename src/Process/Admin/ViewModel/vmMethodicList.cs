@@ -45,7 +45,7 @@ namespace Rotor.Process.Admin.ViewModel
         private const int PrintTemplateStyleOwn = 2;
         private const string DefaultBlankName = "DefaultResultsBlank.rdlc";
 
-        private int printTemplateStyle = 0;
+        private int printTemplateStyle = PrintTemplateStyleMethodic;
         private volatile bool isWaiting;
         // Entries of the last prepared import that were not loaded (no import password); not recorded as loaded.
         private readonly HashSet<string> skippedEntries = new HashSet<string>();
@@ -841,7 +841,7 @@ namespace Rotor.Process.Admin.ViewModel
                             ProgressBarDialog.Show(1, files.Count);
                             // This value is shared by all methodics in the run. After the user
                             // answers YesToAll or No, TryToRecalculate stops asking for the rest.
-                            MessageDialogResult recalculate = 0;
+                            MessageDialogResult recalculate = MessageDialogResult.None;
                             foreach (KeyValuePair<MethodicDescription, Methodic> pair in files)
                             {
                                 ImportMethodic(pair.Key, pair.Value, ref recalculate);
